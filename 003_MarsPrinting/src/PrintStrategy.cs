@@ -1,0 +1,49 @@
+using System.Drawing;
+using System.Drawing.Printing;
+
+using Mars.Common.Tools;
+
+namespace Mars.Printing
+{
+    class PrintStrategy
+    {
+        public void Draw(PrintPageEventArgs options, Image image)
+        {
+            var photoSize = new Size(50, 50);
+            var idSize = new Size(35, 45);
+            var microSize = new Size(25, 33);
+            var targetRect = new Rectangle(Point.Empty, photoSize);
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(photoSize.Width, 0);
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(photoSize.Width, 0);
+            targetRect.Size = microSize;
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(microSize.Width, 0);
+            DrawImage(options, image, targetRect);
+
+            targetRect.Location = new Point(0, photoSize.Height);
+            targetRect.Size = idSize;
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(idSize.Width, 0);
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(idSize.Width, 0);
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(idSize.Width, 0);
+            DrawImage(options, image, targetRect);
+            targetRect.Offset(idSize.Width, 0);
+        }
+
+        private void DrawImage(PrintPageEventArgs options, Image image, Rectangle targetRect)
+        {
+            var original = new RectangleF(PointF.Empty, image.Size);
+            var source = original;
+            source.Width = source.Height*targetRect.Width/targetRect.Height;
+            source.Location = new PointF(DrawingUtils.Center(original).X - DrawingUtils.Center(source).X, source.Top);
+            targetRect = DrawingUtils.Scale(targetRect, 100d);
+            var pixelTargetRect = PrinterUnitConvert.Convert(targetRect, PrinterUnit.HundredthsOfAMillimeter, PrinterUnit.Display);
+            options.Graphics.DrawImage(image, pixelTargetRect, source, GraphicsUnit.Pixel);
+            options.Graphics.DrawRectangle(Pens.LightGray, Rectangle.Truncate(pixelTargetRect));
+        }
+    }
+}

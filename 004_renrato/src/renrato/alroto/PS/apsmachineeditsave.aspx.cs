@@ -1,0 +1,49 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace renrato.alroto.PS
+{
+	/// <summary>
+	/// Summary description for apsmachineeditsave.
+	/// </summary>
+	public class apsmachineeditsave : System.Web.UI.Page
+	{
+       
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			// 在此处放置用户代码以初始化页面
+            string DBStr = (string)Session["DBStr"];
+            string macno = Request.QueryString["macno"];
+            string style = Request.QueryString["style"];
+			
+            Response.ContentType="text/xml";
+			Response.Write(renrato.Components.PS.VApsmachine.delhead(macno, style, DBStr));
+
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace renrato.alroto.PS
+{
+	/// <summary>
+	/// Summary description for apsprodassessedit.
+	/// </summary>
+	public class apsprodassessedit : renrato.Components.common.FlowPage
+	{
+		protected string passetno = "";
+		protected string gthavepd = "";
+		protected string getqtyoversto = "";
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			passetno = Request.QueryString["passetno"];
+
+			base.Page_Load("apsprodassessh", "apsprodassesshist", "passetno", passetno, "PS_BA_PRODASSESS");
+			if(!IsPostBack)
+			base.LoadLanguageTags("PS");
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
