@@ -57,6 +57,7 @@ namespace Mars.Printing
                 PrinterSettings = { Copies = (short)Settings.Default.Copies },
                 Landscape = Settings.Default.Landscape,
             };
+            if (!string.IsNullOrEmpty(Settings.Default.PrinterName)) { settings.PrinterSettings.PrinterName = Settings.Default.PrinterName; }
             return settings;
         }
     }

@@ -42,7 +42,9 @@ namespace Mars.Printing
             source.Location = new PointF(DrawingUtils.Center(original).X - DrawingUtils.Center(source).X, source.Top);
             targetRect = DrawingUtils.Scale(targetRect, 100d);
             var pixelTargetRect = PrinterUnitConvert.Convert(targetRect, PrinterUnit.HundredthsOfAMillimeter, PrinterUnit.Display);
-            options.Graphics.DrawImage(image, pixelTargetRect, source, GraphicsUnit.Pixel);
+            // Mono's print surface ignores a source rectangle, so the cut-out is cropped first.
+            using (var cutOut = new Bitmap(image).Clone(source, image.PixelFormat))
+                options.Graphics.DrawImage(cutOut, pixelTargetRect);
             options.Graphics.DrawRectangle(Pens.LightGray, Rectangle.Truncate(pixelTargetRect));
         }
     }
