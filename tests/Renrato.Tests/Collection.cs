@@ -1,0 +1,7 @@
+using Xunit;
+
+namespace Renrato.Tests
+{
+    [CollectionDefinition( "database", DisableParallelization = true )]
+    public class DatabaseCollection { }
+}
