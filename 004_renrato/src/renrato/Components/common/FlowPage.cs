@@ -23,7 +23,14 @@ namespace renrato.Components.common
 			Approved = header.Tables[0].Rows.Count > 0 && System.Convert.ToInt32(header.Tables[0].Rows[0]["dook"]) == 1;
 			DataSet alert = SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select dotype from asyalert where funcno=@funcno and refno=@key", new SqlParameter("@funcno", funcno), new SqlParameter("@key", keyValue));
 			if (alert.Tables[0].Rows.Count > 0) PendingStep = (string)alert.Tables[0].Rows[0]["dotype"];
-			History = SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select * from " + histTable + " where " + keyField + "=@key order by dodt", new SqlParameter("@key", keyValue)).Tables[0];
+			History = SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select dodt,doby,dotype,remark from " + histTable + " where " + keyField + "=@key order by dodt", new SqlParameter("@key", keyValue)).Tables[0];
+		}
+
+		/// <summary>The document's approval state, the step it waits for, and its history.</summary>
+		protected string FlowHtml()
+		{
+			string state = Approved ? Tag("approved") : PendingStep.Length > 0 ? Tag("pending") + ": " + PendingStep : "";
+			return "<p>" + System.Web.HttpUtility.HtmlEncode(state) + "</p><h2>" + System.Web.HttpUtility.HtmlEncode(Tag("history")) + "</h2>" + ListHtml(History, null, null);
 		}
 	}
 }
