@@ -3,6 +3,6 @@
 # the ERP site behind nginx) and runs the tests (README: "bash test.sh").
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build Mars.sln
+dotnet build Mars.slnx
 bash scripts/start-site.sh
-dotnet test Mars.sln --no-build
+xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test Mars.slnx --no-build

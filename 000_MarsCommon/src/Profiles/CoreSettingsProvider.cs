@@ -62,8 +62,11 @@ namespace Mars.Common.Profiles
             XElement stored = File.Exists( FilePath ) ? XElement.Load( FilePath ) : new XElement( "settings" );
             foreach ( SettingsPropertyValue value in collection )
             {
+                // A value never read or set serializes to nothing; its default stays in force.
+                string serialized = value.SerializedValue as string;
+                if ( serialized == null ) { continue; }
                 stored.Elements( "setting" ).Where( e => (string)e.Attribute( "name" ) == value.Name ).Remove();
-                stored.Add( new XElement( "setting", new XAttribute( "name", value.Name ), value.SerializedValue as string ?? "" ) );
+                stored.Add( new XElement( "setting", new XAttribute( "name", value.Name ), serialized ) );
             }
             Directory.CreateDirectory( SettingsFolder );
             stored.Save( FilePath );

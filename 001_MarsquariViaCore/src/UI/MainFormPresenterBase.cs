@@ -83,6 +83,7 @@ namespace Mars.quariVia.Core.UI
 		protected CommandLink btnSelectProfile;
 		protected CommandLink btnCaptureToClipboard;
 
+		protected MenuItemAdapter menuView;
 		private CommandsPanel commandsPanel;
 		#endregion Designer
 
@@ -378,14 +379,20 @@ namespace Mars.quariVia.Core.UI
 
 		private void BuildMainMenu()
 		{
+			CreateMainMenuItems();
+			mainForm.MainMenu.Items.AddRange(menuItems.Select(x => x.GetToolStripItem()).ToArray());
+		}
+
+		protected virtual void CreateMainMenuItems()
+		{
 			var mabuFile = new MenuItemAdapter(Resources.Main_MenuFile)
 			{
 				Items = {
-                    miOptions = new MenuItemAdapter(Resources.Main_MenuOptions, null, OnOptionsClick)
+                    (miOptions = new MenuItemAdapter(Resources.Main_MenuOptions, null, OnOptionsClick)
                     {
                         ShortcutKeys = Keys.O | Keys.Alt
-                    },
-                    miProcessingSettings = new MenuItemAdapter(Resources.Main_MenuProcessingSettings, null, (s, e) => ShowProcessingSettings()),
+                    }),
+                    (miProcessingSettings = new MenuItemAdapter(Resources.Main_MenuProcessingSettings, null, (s, e) => ShowProcessingSettings())),
 					new MenuItemSeparator(),
                     new MenuItemAdapter(Resources.Main_MenuExit, null, OnExitClick)
                     {
@@ -394,22 +401,22 @@ namespace Mars.quariVia.Core.UI
 				}
 			};
 
-			var mabuView = new MenuItemAdapter(Resources.Main_MenuView)
+			menuView = new MenuItemAdapter(Resources.Main_MenuView)
 			{
 				Items = {
-                    miCameraSettings = new MenuItemAdapter(Resources.Main_MenuCameraSettings, null, (s, e) => ToggleCameraSettings())
+                    (miCameraSettings = new MenuItemAdapter(Resources.Main_MenuCameraSettings, null, (s, e) => ToggleCameraSettings())
                     {
                         ShortcutKeys = Keys.F3
-                    },
+                    }),
 					new MenuItemSeparator(),
-                    miWindowMode = new MenuItemAdapter(Resources.Main_WindowMode, null, (s, e) => SetCompactMode(false))
+                    (miWindowMode = new MenuItemAdapter(Resources.Main_WindowMode, null, (s, e) => SetCompactMode(false))
                     {
                         Checked = !Settings.Default.CompactMode
-                    },
-                    miCompactMode = new MenuItemAdapter(Resources.Main_CompactMode, null, (s, e) => SetCompactMode(true))
+                    }),
+                    (miCompactMode = new MenuItemAdapter(Resources.Main_CompactMode, null, (s, e) => SetCompactMode(true))
                     {
                         Checked = Settings.Default.CompactMode
-                    },
+                    }),
 					new MenuItemSeparator(),
                     new MenuItemAdapter("10%", null, (s, e) => SetPreviewSize(10))
                     {
@@ -461,30 +468,30 @@ namespace Mars.quariVia.Core.UI
 			var mabuCamera = new MenuItemAdapter(Resources.Main_MenuCamera)
 			{
 				Items = {
-                    miUpdateAeAf = new MenuItemAdapter(Resources.Main_UpdateAeAf, null, (s, e) => UpdateAeAf()) { ShortcutKeys = Keys.F2 },
-                    miCaptureToTwain = new MenuItemAdapter(Resources.Main_CaptureToTwain, null, (s, e) => CaptureToTwain()) { ShortcutKeys = Keys.F4 },
-					miCaptureToFile = new MenuItemAdapter(Resources.Main_CaptureToFile, null, (s, e) => CaptureToFile()) { ShortcutKeys = Keys.F5 },
-					miCaptureToClipboard = new MenuItemAdapter(Resources.Main_CaptureToClipboard, null, (s, e) => CaptureToClipboard()) { ShortcutKeys = Keys.F6 },
+                    (miUpdateAeAf = new MenuItemAdapter(Resources.Main_UpdateAeAf, null, (s, e) => UpdateAeAf()) { ShortcutKeys = Keys.F2 }),
+                    (miCaptureToTwain = new MenuItemAdapter(Resources.Main_CaptureToTwain, null, (s, e) => CaptureToTwain()) { ShortcutKeys = Keys.F4 }),
+					(miCaptureToFile = new MenuItemAdapter(Resources.Main_CaptureToFile, null, (s, e) => CaptureToFile()) { ShortcutKeys = Keys.F5 }),
+					(miCaptureToClipboard = new MenuItemAdapter(Resources.Main_CaptureToClipboard, null, (s, e) => CaptureToClipboard()) { ShortcutKeys = Keys.F6 }),
 					new MenuItemSeparator(),
-                    miSelectCamera = new MenuItemAdapter(Resources.Main_MenuSelectCamera, null, (s, e) => SelectCamera()),
-                    miReconnect = new MenuItemAdapter(Resources.Main_MenuReconnectCamera, null, (s, e) => ReconnectCamera()),
+                    (miSelectCamera = new MenuItemAdapter(Resources.Main_MenuSelectCamera, null, (s, e) => SelectCamera())),
+                    (miReconnect = new MenuItemAdapter(Resources.Main_MenuReconnectCamera, null, (s, e) => ReconnectCamera())),
                 }
 			};
 
 			var mabuLiveView = new MenuItemAdapter(Resources.Main_MenuLiveView)
 			{
 				Items = {
-                    miRotateRight = new MenuItemAdapter(Resources.Main_RotateRight, null, (s, e) => ApplicationController.RotateRight()),
-                    miRotateLeft = new MenuItemAdapter(Resources.Main_RotateLeft, null, (s, e) => ApplicationController.RotateLeft()),
-                    miRotationReset = new MenuItemAdapter(Resources.Main_ResetRotation, null, (s, e) => ApplicationController.RotationReset()),
+                    (miRotateRight = new MenuItemAdapter(Resources.Main_RotateRight, null, (s, e) => ApplicationController.RotateRight())),
+                    (miRotateLeft = new MenuItemAdapter(Resources.Main_RotateLeft, null, (s, e) => ApplicationController.RotateLeft())),
+                    (miRotationReset = new MenuItemAdapter(Resources.Main_ResetRotation, null, (s, e) => ApplicationController.RotationReset())),
 					new MenuItemSeparator(),
-                    miSetGrid = new MenuItemAdapter(Resources.Main_SetGrid, null, (s, e) => overlayController.SelectGrid()),
-                    miSetCrossHair = new MenuItemAdapter(Resources.Main_SetCrossHair, null, (s, e) => overlayController.SelectCrossHair()),
-                    miLiveViewExposureControl = new MenuItemAdapter(Resources.Main_ExposureControl, null,
+                    (miSetGrid = new MenuItemAdapter(Resources.Main_SetGrid, null, (s, e) => overlayController.SelectGrid())),
+                    (miSetCrossHair = new MenuItemAdapter(Resources.Main_SetCrossHair, null, (s, e) => overlayController.SelectCrossHair())),
+                    (miLiveViewExposureControl = new MenuItemAdapter(Resources.Main_ExposureControl, null,
                         (s, e) => {
                                       miLiveViewExposureControl.Checked = !miLiveViewExposureControl.Checked;
                                       ApplicationController.EnableExposureControl(miLiveViewExposureControl.Checked);
-                              })
+                              }))
 				}
 			};
 
@@ -492,15 +499,15 @@ namespace Mars.quariVia.Core.UI
 			{
 				Alignment = ToolStripItemAlignment.Right,
 				Items = {
-                    miAdminLockSettings = new MenuItemAdapter(Resources.Main_BlockParameters, null, (s, e) => ToggleLockedMode()),
-                    miLockOnExit = new MenuItemAdapter(Resources.Main_BlockOnExit, null, (s, e) => ToggleBlockOnExit()),
-                    miAdminPassword = new MenuItemAdapter(
+                    (miAdminLockSettings = new MenuItemAdapter(Resources.Main_BlockParameters, null, (s, e) => ToggleLockedMode())),
+                    (miLockOnExit = new MenuItemAdapter(Resources.Main_BlockOnExit, null, (s, e) => ToggleBlockOnExit())),
+                    (miAdminPassword = new MenuItemAdapter(
                         Resources.Main_Password, Resources.AdminPasswordImage, (s, e) => ChangePassword()
-                        ),
+                        )),
 					new MenuItemSeparator(),
-                    miUpdateProfile = new MenuItemAdapter(Resources.Main_MenuUpdateProfile, null, (s, e) => UpdateProfile()),
-                    miNewProfile = new MenuItemAdapter(Resources.Main_MenuNewProfile, null, (s, e) => NewProfile()),
-                    miProfileManager = new MenuItemAdapter(Resources.ProfileManager, null, (s, e) => ShowProfileManager()),
+                    (miUpdateProfile = new MenuItemAdapter(Resources.Main_MenuUpdateProfile, null, (s, e) => UpdateProfile())),
+                    (miNewProfile = new MenuItemAdapter(Resources.Main_MenuNewProfile, null, (s, e) => NewProfile())),
+                    (miProfileManager = new MenuItemAdapter(Resources.ProfileManager, null, (s, e) => ShowProfileManager())),
 				}
 			};
 
@@ -523,7 +530,7 @@ namespace Mars.quariVia.Core.UI
 			// SetCompactMode.
 			menuItems = new List<MenuItemAdapter> {
 					mabuFile,
-					mabuView,
+					menuView,
 					mabuCamera,
 					mabuLiveView,
 					mabuAdmin,
@@ -531,7 +538,6 @@ namespace Mars.quariVia.Core.UI
 					mabuHelp
 			};
 
-			mainForm.MainMenu.Items.AddRange(menuItems.Select(x => x.GetToolStripItem()).ToArray());
 		}
 
 		private void BuildTrayMenu()
@@ -615,6 +621,15 @@ namespace Mars.quariVia.Core.UI
 			};
 
 			return buttons;
+		}
+
+		/// <summary>
+		/// Binds a button's visibility to a setting and repacks the panel when it changes.
+		/// </summary>
+		protected void ConfigureDynamicButton(CommandLink button, System.Linq.Expressions.Expression<Func<Settings, bool>> visibleSetting)
+		{
+			button.AddBinding(c => c.Visible, Settings.Default, visibleSetting);
+			button.VisibleChanged += (s, e) => commandsPanel.RepositionButtons();
 		}
 
 		private void ApplyTouchscreenInterface()

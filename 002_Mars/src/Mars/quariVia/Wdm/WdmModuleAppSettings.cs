@@ -1,0 +1,25 @@
+using System;
+using System.Configuration;
+using Mars.Common.Profiles;
+using Mars.quariVia.Wdm.Properties;
+
+namespace Mars.quariVia.Wdm
+{
+    public class WdmModuleAppSettings : ModuleAppSettings
+    {
+        public const string WdmModuleId = "Wdm";
+
+        public WdmModuleAppSettings()
+        {
+            AddConfigSettings( PropertiesFor<Settings>().Property( _ => _.UseNativeCameraFormatDialog ).Property( _ => _.UseVideoForCapture )
+                .Property( _ => _.VideoResolution ).Property( _ => _.SnapshotResolution ).GetNames(), SettingsType.Config );
+        }
+
+        public override string ModuleId { get { return WdmModuleId; } }
+        public override ApplicationSettingsBase ModuleSettings { get { return Settings.Default; } }
+        public override Action<string> ProfileChangedCallback { get { return name => { }; } }
+        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
+        public override Action ProfileSavingCallback { get { return () => { }; } }
+        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
+    }
+}

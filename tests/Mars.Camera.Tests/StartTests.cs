@@ -1,0 +1,68 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autofac;
+using Mars.Common.Controls;
+using Mars.Guardant.Services;
+using Mars.quariVia.Core;
+using Mars.quariVia.Core.Controls;
+using Mars.quariVia.Core.Protection;
+using Mars.quariVia.Core.UI;
+using Mars.quariVia.Core.UI.InfoBar;
+using Xunit;
+using Settings = Mars.quariVia.Core.Properties.Settings;
+
+namespace Mars.Camera.Tests
+{
+    [Collection( "ui" )]
+    public class StartTests : UiTest
+    {
+        public static IContainer Webcam() { return new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] ); }
+
+        [Fact]
+        public void LicenceRefusedSoTheDemoNoticeDecides()
+        {
+            using ( IContainer container = Webcam() )
+            {
+                var boot = container.Resolve<Bootstrapper>();
+                ProtectionStatus.DemoMode = false;
+                AnswerDialogs<WinFormDemoMode>( DialogResult.Retry, DialogResult.Cancel );
+                Assert.False( boot.CheckLicense() );
+                Assert.False( ProtectionStatus.DemoMode );
+                AnswerDialogs<WinFormDemoMode>( DialogResult.Retry, DialogResult.OK );
+                Assert.True( boot.CheckLicense() );
+                Assert.True( ProtectionStatus.DemoMode );
+            }
+        }
+
+        [Fact]
+        public void WebcamStartsWithMenusButtonsAndLiveCamera()
+        {
+            ProtectionStatus.DemoMode = true;
+            using ( IContainer container = Webcam() )
+            {
+                var form = container.Resolve<MainForm>();
+                var presenter = container.Resolve<IMainFormPresenter>();
+                presenter.SetMainForm( form );
+                Assert.EndsWith( " - Demo mode", form.Text );
+                Assert.Equal( new[] { "File", "View", "Camera", "Live view", "Admin" }, form.MainMenu.Items.Cast<ToolStripItem>().Select( i => i.Text ).Take( 5 ) );
+                var view = (ToolStripMenuItem)form.MainMenu.Items[1];
+                Assert.Equal( "Camera format", view.DropDownItems[1].Text );
+                Assert.Equal( Keys.Alt | Keys.F3, ( (ToolStripMenuItem)view.DropDownItems[1] ).ShortcutKeys );
+                string[] buttons = form.RightPanel.Controls[0].Controls.OfType<CommandLink>().Select( b => b.HeaderText ).ToArray();
+                Assert.Equal( "Camera format", buttons[buttons.ToList().IndexOf( "Camera settings" ) + 1] );
+                Assert.Equal( new[] { "Restore", "", "Close" }, form.TrayMenu.Items.Cast<ToolStripItem>().Select( i => i.Text ) );
+
+                form.Show();
+                var liveView = form.MainPanel.Controls.OfType<LiveViewSurface>().Single();
+                PumpUntil( () => liveView.Image != null, "a frame on the live view" );
+                Assert.True( presenter.IsCameraConnected );
+                PumpUntil( () => ( (IInfoBarControls)form ).PreviewSizeStatus.Text == "640 x 480", "the preview size in the info bar" );
+                Assert.EndsWith( "%", ( (IInfoBarControls)form ).PreviewScaleStatus.Text );
+
+                form.Size = new System.Drawing.Size( 1000, 700 );
+                form.Close();
+                Assert.Equal( new System.Drawing.Size( 1000, 700 ), Settings.Default.MainFormSize );
+            }
+        }
+    }
+}
