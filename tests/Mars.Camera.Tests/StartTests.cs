@@ -38,11 +38,9 @@ namespace Mars.Camera.Tests
         public void WebcamStartsWithMenusButtonsAndLiveCamera()
         {
             ProtectionStatus.DemoMode = true;
-            using ( IContainer container = Webcam() )
+            using ( var app = new Running() )
             {
-                var form = container.Resolve<MainForm>();
-                var presenter = container.Resolve<IMainFormPresenter>();
-                presenter.SetMainForm( form );
+                MainForm form = app.Form;
                 Assert.EndsWith( " - Demo mode", form.Text );
                 Assert.Equal( new[] { "File", "View", "Camera", "Live view", "Admin" }, form.MainMenu.Items.Cast<ToolStripItem>().Select( i => i.Text ).Take( 5 ) );
                 var view = (ToolStripMenuItem)form.MainMenu.Items[1];
@@ -51,11 +49,7 @@ namespace Mars.Camera.Tests
                 string[] buttons = form.RightPanel.Controls[0].Controls.OfType<CommandLink>().Select( b => b.HeaderText ).ToArray();
                 Assert.Equal( "Camera format", buttons[buttons.ToList().IndexOf( "Camera settings" ) + 1] );
                 Assert.Equal( new[] { "Restore", "", "Close" }, form.TrayMenu.Items.Cast<ToolStripItem>().Select( i => i.Text ) );
-
-                form.Show();
-                var liveView = form.MainPanel.Controls.OfType<LiveViewSurface>().Single();
-                PumpUntil( () => liveView.Image != null, "a frame on the live view" );
-                Assert.True( presenter.IsCameraConnected );
+                Assert.True( app.Presenter.IsCameraConnected );
                 PumpUntil( () => ( (IInfoBarControls)form ).PreviewSizeStatus.Text == "640 x 480", "the preview size in the info bar" );
                 Assert.EndsWith( "%", ( (IInfoBarControls)form ).PreviewScaleStatus.Text );
 

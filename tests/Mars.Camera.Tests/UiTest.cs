@@ -22,6 +22,52 @@ namespace Mars.Camera.Tests
             Directory.CreateDirectory( Path.Combine( Root, "cameras" ) );
         }
 
+        /// <summary>The webcam program as its container joins it, its window shown and the first frame on the live view.</summary>
+        public class Running : IDisposable
+        {
+            public readonly Autofac.IContainer Container = new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] );
+            public readonly Mars.quariVia.Core.UI.MainForm Form;
+            public readonly Mars.quariVia.Core.UI.MainFormPresenterBase Presenter;
+            public readonly Mars.quariVia.Wdm.ApplicationController Controller;
+            public readonly Mars.quariVia.Core.Controls.LiveViewSurface LiveView;
+
+            public Running()
+            {
+                Form = Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Core.UI.MainForm>( Container );
+                Presenter = (Mars.quariVia.Core.UI.MainFormPresenterBase)Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Core.UI.IMainFormPresenter>( Container );
+                Controller = Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Wdm.ApplicationController>( Container );
+                Presenter.SetMainForm( Form );
+                Form.Show();
+                LiveView = Form.MainPanel.Controls.OfType<Mars.quariVia.Core.Controls.LiveViewSurface>().Single();
+                PumpUntil( () => LiveView.Image != null, "a frame on the live view" );
+            }
+
+            public ToolStripMenuItem MenuItem( string menu, string item )
+            {
+                var top = Form.MainMenu.Items.Cast<ToolStripItem>().First( i => i.Text == menu );
+                return ( (ToolStripMenuItem)top ).DropDownItems.OfType<ToolStripMenuItem>().First( i => i.Text == item );
+            }
+
+            public Mars.Common.Controls.CommandLink Button( string caption )
+            {
+                return Form.RightPanel.Controls[0].Controls.OfType<Mars.Common.Controls.CommandLink>().First( b => b.Name == caption || b.HeaderText == caption );
+            }
+
+            public void Dispose()
+            {
+                Form.Close();
+                Container.Dispose();
+                foreach ( System.Configuration.ApplicationSettingsBase settings in new System.Configuration.ApplicationSettingsBase[] { Mars.quariVia.Core.Properties.Settings.Default, Mars.quariVia.Wdm.Properties.Settings.Default } )
+                {
+                    foreach ( System.Configuration.SettingsProperty property in settings.Properties )
+                    {
+                        settings[property.Name] = System.ComponentModel.TypeDescriptor.GetConverter( property.PropertyType ).ConvertFromInvariantString( (string)property.DefaultValue );
+                    }
+                    settings.Save();
+                }
+            }
+        }
+
         /// <summary>Runs the message loop until the condition holds, or fails after the timeout.</summary>
         public static void PumpUntil( Func<bool> condition, string what, int seconds = 20 )
         {

@@ -19,7 +19,11 @@ namespace Mars.Common.Tools
         public static void AddBinding<TControl, TSource, TValue>( this TControl control, Expression<Func<TControl, TValue>> controlProperty,
             TSource source, Expression<Func<TSource, TValue>> sourceProperty ) where TControl : Control
         {
-            control.DataBindings.Add( Name( controlProperty ), source, Name( sourceProperty ), false, DataSourceUpdateMode.Never );
+            Binding binding = control.DataBindings.Add( Name( controlProperty ), source, Name( sourceProperty ), false, DataSourceUpdateMode.Never );
+            // Mono's bindings do not follow INotifyPropertyChanged, so the change is read here.
+            var notifying = source as System.ComponentModel.INotifyPropertyChanged;
+            string name = Name( sourceProperty );
+            if ( notifying != null ) { notifying.PropertyChanged += ( s, e ) => { if ( e.PropertyName == name ) { binding.ReadValue(); } }; }
         }
 
         private static string Name( LambdaExpression property )
