@@ -32,7 +32,7 @@ namespace Gui.Ps
                                                 .As<IApplicationController>()
                                                 .AsSelf()
                                                 .SingleInstance()
-                                                .PropertiesAutowired(PropertyWiringFlags.Default);
+                                                .PropertiesAutowired(PropertyWiringOptions.None);
             // Not a single instance: each resolve yields a new Worker.
             builder.RegisterType<Worker<Mars.quariVia.Ps.Camera.CameraInfo, ImageInfo>>().AsSelf();
 
@@ -44,8 +44,7 @@ namespace Gui.Ps
 
         static Type GetCameraSettingsFormType()
         {
-            // Always returns CameraSettingsForm.
-            return typeof(CameraSettingsForm);
+            return typeof(CameraSettingsFormId);
         }
     }
 }
