@@ -16,12 +16,10 @@ namespace Mars.Camera.Tests
     [Collection( "ui" )]
     public class StartTests : UiTest
     {
-        public static IContainer Webcam() { return new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] ); }
-
         [Fact]
         public void LicenceRefusedSoTheDemoNoticeDecides()
         {
-            using ( IContainer container = Webcam() )
+            using ( IContainer container = new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] ) )
             {
                 var boot = container.Resolve<Bootstrapper>();
                 ProtectionStatus.DemoMode = false;

@@ -1,4 +1,5 @@
 using System;
+using Autofac;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -25,20 +26,22 @@ namespace Mars.Camera.Tests
         /// <summary>The webcam program as its container joins it, its window shown and the first frame on the live view.</summary>
         public class Running : IDisposable
         {
-            public readonly Autofac.IContainer Container = new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] );
+            public readonly Autofac.IContainer Container;
             public readonly Mars.quariVia.Core.UI.MainForm Form;
             public readonly Mars.quariVia.Core.UI.MainFormPresenterBase Presenter;
             public readonly Mars.quariVia.Wdm.ApplicationController Controller;
             public readonly Mars.quariVia.Core.Controls.LiveViewSurface LiveView;
 
-            public Running()
+            public Running( Action<Autofac.ContainerBuilder> replace = null, bool show = true )
             {
+                Container = Webcam( replace );
                 Form = Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Core.UI.MainForm>( Container );
                 Presenter = (Mars.quariVia.Core.UI.MainFormPresenterBase)Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Core.UI.IMainFormPresenter>( Container );
                 Controller = Autofac.ResolutionExtensions.Resolve<Mars.quariVia.Wdm.ApplicationController>( Container );
                 Presenter.SetMainForm( Form );
-                Form.Show();
                 LiveView = Form.MainPanel.Controls.OfType<Mars.quariVia.Core.Controls.LiveViewSurface>().Single();
+                if ( !show ) { return; }
+                Form.Show();
                 PumpUntil( () => LiveView.Image != null, "a frame on the live view" );
             }
 
@@ -65,6 +68,38 @@ namespace Mars.Camera.Tests
                     }
                     settings.Save();
                 }
+            }
+        }
+
+        class WebcamApplication : Mars.quariVia.Wdm.Gui.Application
+        {
+            public Mars.quariVia.Core.ApplicationInformation Info { get { return GetAppInfo(); } }
+        }
+
+        /// <summary>The webcam program's container, with the given registrations replacing the program's.</summary>
+        public static Autofac.IContainer Webcam( Action<Autofac.ContainerBuilder> replace = null )
+        {
+            var builder = new Autofac.ContainerBuilder();
+            builder.RegisterModule( new Mars.quariVia.Core.CoreModule( new string[0] ) );
+            builder.RegisterModule( new Mars.quariVia.Wdm.Gui.WdmGuiModule( new WebcamApplication().Info ) );
+            replace?.Invoke( builder );
+            return builder.Build();
+        }
+
+        /// <summary>Answers the program's messages and questions: what it said is kept, inputs come from a queue.</summary>
+        public class Messages : Mars.quariVia.Core.Services.IMessagingService
+        {
+            public readonly System.Collections.Generic.List<string> Said = new System.Collections.Generic.List<string>();
+            public readonly System.Collections.Generic.Queue<string> Inputs = new System.Collections.Generic.Queue<string>();
+            public void Info( string message ) { Said.Add( message ); }
+            public void Error( string message ) { Said.Add( message ); }
+            public void Warn( string message ) { Said.Add( message ); }
+            public bool ErrorDialog( string message ) { Said.Add( message ); return true; }
+            public bool WarnDialog( string message ) { Said.Add( message ); return true; }
+            public bool InputDialog( string title, string description, out string input )
+            {
+                input = Inputs.Count > 0 ? Inputs.Dequeue() : null;
+                return input != null;
             }
         }
 

@@ -62,6 +62,8 @@ namespace Mars.quariVia.Core.Messaging
         {
             if ( listening || IsSecondaryInstance() ) { return; }
             listening = true;
+            // The UI scheduler is made on the thread that first asks for it, which must be this one.
+            uiScheduler.Value.ToString();
             new Thread( Listen ) { IsBackground = true, Name = "Instance messenger" }.Start();
         }
 

@@ -211,8 +211,20 @@ namespace Mars.quariVia.Core.UI
 
 		public void Capture()
 		{
-			// This only sets a flag; nothing shown in this class reads it.
+			// The capture runs once the live view shows the camera's frames (see OnShown), or at
+			// once when it already does.
 			shouldCapture = true;
+			UIScheduler.Schedule(CaptureWhenRequested);
+		}
+
+		private void CaptureWhenRequested()
+		{
+			if (!shouldCapture || liveViewSurface.Image == null)
+			{
+				return;
+			}
+			shouldCapture = false;
+			CaptureInCurrentMode();
 		}
 
 		public void Shutdown()
@@ -772,7 +784,7 @@ namespace Mars.quariVia.Core.UI
 				// Preview events
 				ApplicationController.PreviewStarted
 					.ObserveOn(UIScheduler)
-					.Subscribe(_ => BusyIndicator.Close());
+					.Subscribe(_ => { BusyIndicator.Close(); UIScheduler.Schedule(CaptureWhenRequested); });
 
 				// Next frame event
 				ApplicationController.NextPreviewFrame
@@ -1152,9 +1164,7 @@ namespace Mars.quariVia.Core.UI
 
 			btnProcessingSettings.Enabled = !value;
 
-			// Runs after the menu changes, because UpdateInterface re-enables options and
-			// processing entries based only on enable. While locked, UpdateInterfaceInternal and
-			// mainForm.SetLocked would have to keep them off.
+			// Runs after the menu changes; UpdateInterface keeps options and processing off while locked.
 			UpdateInterface();
 
 			ImageProcessorModule.ImageProcessor.LockedMode = value;
@@ -1220,9 +1230,10 @@ namespace Mars.quariVia.Core.UI
 			btnCameraSettings.Enabled = miCameraSettings.Enabled = cameraConnected;
 
 			btnSelectProfile.Enabled = enable;
-			btnProcessingSettings.Enabled = miProcessingSettings.Enabled = enable;
+			// Options and processing also require the settings to be unlocked.
+			btnProcessingSettings.Enabled = miProcessingSettings.Enabled = enable && !AuthService.LockedMode;
 			miSelectCamera.Enabled = enable;
-			miOptions.Enabled = enable;
+			miOptions.Enabled = enable && !AuthService.LockedMode;
 			miWindowMode.Enabled = miCompactMode.Enabled = enable;
 
 			UpdateInterfaceInternal(enable, cameraConnected);
