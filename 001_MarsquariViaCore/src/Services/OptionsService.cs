@@ -1,25 +1,47 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Configuration;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Mars.Common.Options;
+using Mars.Common.Profiles;
 using Mars.quariVia.Core.Options;
 
 namespace Mars.quariVia.Core.Services
 {
-    /// <summary>A page per module: its settings in a property grid.</summary>
+    /// <summary>A page per module: its options (the Config settings).</summary>
     class ModuleOptionPage : IOptionPage
     {
-        public ModuleOptionPage( string title, ApplicationSettingsBase settings )
+        public ModuleOptionPage( ModuleAppSettings module )
         {
-            Title = title;
-            Settings = settings;
+            Title = module.ModuleId;
+            Settings = module.ModuleSettings;
+            SettingNames = module.GetSettingNames( SettingsType.Config );
         }
 
         public string Title { get; }
         public ApplicationSettingsBase Settings { get; }
+        public string[] SettingNames { get; }
+    }
+
+    /// <summary>Shows a property grid only the page's settings.</summary>
+    class PageView : CustomTypeDescriptor
+    {
+        private readonly string[] names;
+
+        public PageView( IOptionPage page ) : base( TypeDescriptor.GetProvider( page.Settings ).GetTypeDescriptor( page.Settings ) )
+        {
+            names = page.SettingNames;
+        }
+
+        public override PropertyDescriptorCollection GetProperties() { return GetProperties( null ); }
+
+        public override PropertyDescriptorCollection GetProperties( Attribute[] attributes )
+        {
+            return new PropertyDescriptorCollection( base.GetProperties( attributes ).Cast<PropertyDescriptor>().Where( p => names.Contains( p.Name ) ).ToArray() );
+        }
     }
 
     /// <summary>The options dialog: a tab per page; OK saves every page's settings, Cancel takes back the changes.</summary>
@@ -29,7 +51,7 @@ namespace Mars.quariVia.Core.Services
 
         public OptionsService( ApplicationInformation appInfo )
         {
-            pages = appInfo.ModulesSettings.Select( m => (IOptionPage)new ModuleOptionPage( m.ModuleId, m.ModuleSettings ) ).ToList();
+            pages = appInfo.ModulesSettings.Select( m => (IOptionPage)new ModuleOptionPage( m ) ).ToList();
         }
 
         public void IncludePage( IOptionPage page ) { pages.Add( page ); }
@@ -44,7 +66,7 @@ namespace Mars.quariVia.Core.Services
                 foreach ( IOptionPage page in pages )
                 {
                     var tab = new TabPage( page.Title );
-                    tab.Controls.Add( new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = page.Settings } );
+                    tab.Controls.Add( new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = new PageView( page ) } );
                     tabs.TabPages.Add( tab );
                 }
                 var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft };
