@@ -43,9 +43,5 @@ namespace Mars.Common
 
         public override string ModuleId { get { return ModuleName; } }
         public override ApplicationSettingsBase ModuleSettings { get { return CommonSettings.Default; } }
-        public override Action<string> ProfileChangedCallback { get { return name => { }; } }
-        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
-        public override Action ProfileSavingCallback { get { return () => { }; } }
-        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
     }
 }

@@ -1,15 +1,12 @@
 using System;
 using System.Configuration;
 using Mars.Common.Profiles;
-using Mars.Common.Tools;
 
 namespace ImageProcessorModule
 {
     public class IMPModuleAppSettings : ModuleAppSettings
     {
         public const string ModuleName = "ImageProcessor";
-
-        public static event EventHandler<EventArgs<string>> ProfileChanged = ( s, e ) => { };
 
         public IMPModuleAppSettings()
         {
@@ -20,9 +17,5 @@ namespace ImageProcessorModule
 
         public override string ModuleId { get { return ModuleName; } }
         public override ApplicationSettingsBase ModuleSettings { get { return IMPSettings.Default; } }
-        public override Action<string> ProfileChangedCallback { get { return name => ProfileChanged( this, new EventArgs<string> { Data = name } ); } }
-        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
-        public override Action ProfileSavingCallback { get { return () => { }; } }
-        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
     }
 }

@@ -16,10 +16,11 @@ namespace Mars.Common.Profiles
 
         public abstract string ModuleId { get; }
         public abstract ApplicationSettingsBase ModuleSettings { get; }
-        public abstract Action<string> ProfileChangedCallback { get; }
-        public abstract Action<string> ProfileUpdatedCallback { get; }
-        public abstract Action ProfileSavingCallback { get; }
-        public abstract Action LatestProfileModifiedCallback { get; }
+        // What the profiles service tells the module; a module that does not listen keeps these.
+        public virtual Action<string> ProfileChangedCallback { get { return name => { }; } }
+        public virtual Action<string> ProfileUpdatedCallback { get { return name => { }; } }
+        public virtual Action ProfileSavingCallback { get { return () => { }; } }
+        public virtual Action LatestProfileModifiedCallback { get { return () => { }; } }
 
         public string[] GetSettingNames( SettingsType type )
         {

@@ -41,10 +41,6 @@ namespace Mars.quariVia.Voice
 
         public override string ModuleId { get { return ModuleName; } }
         public override ApplicationSettingsBase ModuleSettings { get { return VoiceSettings.Default; } }
-        public override Action<string> ProfileChangedCallback { get { return name => { }; } }
-        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
-        public override Action ProfileSavingCallback { get { return () => { }; } }
-        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
     }
 
     /// <summary>

@@ -17,9 +17,5 @@ namespace Mars.quariVia.Wdm
 
         public override string ModuleId { get { return WdmModuleId; } }
         public override ApplicationSettingsBase ModuleSettings { get { return Settings.Default; } }
-        public override Action<string> ProfileChangedCallback { get { return name => { }; } }
-        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
-        public override Action ProfileSavingCallback { get { return () => { }; } }
-        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
     }
 }

@@ -36,9 +36,5 @@ namespace Mars.quariVia.Ps
 
         public override string ModuleId { get { return PsModuleId; } }
         public override ApplicationSettingsBase ModuleSettings { get { return PsSettings.Default; } }
-        public override Action<string> ProfileChangedCallback { get { return name => { }; } }
-        public override Action<string> ProfileUpdatedCallback { get { return name => { }; } }
-        public override Action ProfileSavingCallback { get { return () => { }; } }
-        public override Action LatestProfileModifiedCallback { get { return () => { }; } }
     }
 }
