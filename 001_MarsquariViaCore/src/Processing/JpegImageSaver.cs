@@ -11,7 +11,8 @@ namespace Mars.quariVia.Core.Processing
 {
     /// <summary>
     /// Saves a captured picture as a JPEG with the source's property items into the capture folder
-    /// (the setting, or the user's Pictures folder), named by the time, and tells the status bar.
+    /// (the setting, or the user's Pictures folder), named by the time, and tells the status bar
+    /// and the log.
     /// </summary>
     class JpegImageSaver : IImageSaver
     {
@@ -42,6 +43,7 @@ namespace Mars.quariVia.Core.Processing
                 parameters.Param[0] = new EncoderParameter( Encoder.Quality, 95L );
                 image.Save( path, jpeg, parameters );
             }
+            Mars.Common.Logging.Log.Info( "Saved " + path );
             statusService.Update( string.Format( Resources.Status_Saved, path ) );
         }
     }
