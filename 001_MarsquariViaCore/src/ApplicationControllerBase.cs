@@ -160,10 +160,16 @@ namespace Mars.quariVia.Core
             return false;
         }
 
-        /// <summary>Writes a picture to a new temporary JPEG file for the Worker, which deletes it.</summary>
+        /// <summary>A new temporary JPEG file's name for a capture; the Worker deletes the file.</summary>
+        protected static string TemporaryJpeg()
+        {
+            return Path.Combine( Path.GetTempPath(), "mars-capture-" + Guid.NewGuid() + ".jpg" );
+        }
+
+        /// <summary>Writes a picture to a new temporary JPEG file for the Worker.</summary>
         protected static string SaveTemporaryJpeg( Image picture )
         {
-            string file = Path.Combine( Path.GetTempPath(), "mars-capture-" + Guid.NewGuid() + ".jpg" );
+            string file = TemporaryJpeg();
             picture.Save( file, ImageFormat.Jpeg );
             return file;
         }

@@ -59,8 +59,6 @@ namespace Mars.quariVia.Voice
             timer.Tick += ( s, e ) => Tick();
         }
 
-        public string Text { get { return countDown.Visible ? countDown.Text : ""; } }
-
         public void AddCountDownControl( Control parent, Control anchorControl )
         {
             parent.Controls.Add( countDown );

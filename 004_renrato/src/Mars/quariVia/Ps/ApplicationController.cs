@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -54,7 +53,7 @@ namespace Mars.quariVia.Ps
         {
             AbstractCamera camera = CurrentCamera;
             if ( camera == null ) { pictureFile( null ); return; }
-            string file = Path.Combine( Path.GetTempPath(), "mars-release-" + Guid.NewGuid() + ".jpg" );
+            string file = TemporaryJpeg();
             camera.Release( file );
             pictureFile( file );
         }
