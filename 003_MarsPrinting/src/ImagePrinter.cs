@@ -13,7 +13,7 @@ namespace Mars.Printing
         public ImagePrinter(Image image, PageSettings pageSettings)
         {
             this.image = image;
-            document = new PrintDocument { DefaultPageSettings = pageSettings };
+            document = new PrintDocument { DefaultPageSettings = pageSettings, PrinterSettings = pageSettings.PrinterSettings };
             document.PrintPage += PrintPage;
         }
 

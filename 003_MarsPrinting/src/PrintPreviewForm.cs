@@ -10,8 +10,13 @@ namespace Mars.Printing
     /// </summary>
     public class PrintPreviewForm : Form
     {
+        private readonly PrintDocument document;
+        private readonly PrintController printController;
+
         public PrintPreviewForm( PrintDocument document )
         {
+            this.document = document;
+            printController = document.PrintController;
             Text = "Print preview";
             ClientSize = new Size( 600, 800 );
             var preview = new PrintPreviewControl { Document = document, Dock = DockStyle.Fill, AutoZoom = true };
@@ -45,6 +50,8 @@ namespace Mars.Printing
             Settings.Default.PreviewFormLocation = bounds.Location;
             Settings.Default.PreviewFormSize = bounds.Size;
             Settings.Default.Save();
+            // Mono's preview leaves the document drawing into the preview: it prints to the printer again.
+            document.PrintController = printController;
         }
     }
 }

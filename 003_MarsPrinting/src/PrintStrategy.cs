@@ -42,9 +42,13 @@ namespace Mars.Printing
             source.Location = new PointF(DrawingUtils.Center(original).X - DrawingUtils.Center(source).X, source.Top);
             targetRect = DrawingUtils.Scale(targetRect, 100d);
             var pixelTargetRect = PrinterUnitConvert.Convert(targetRect, PrinterUnit.HundredthsOfAMillimeter, PrinterUnit.Display);
-            // Mono's print surface ignores a source rectangle, so the cut-out is cropped first.
-            using (var cutOut = new Bitmap(image).Clone(source, image.PixelFormat))
+            // Mono's print surface ignores a source rectangle, so the cut-out is drawn on its own first
+            // (what of it lies outside the photo stays empty).
+            using (var cutOut = new Bitmap((int)source.Width, (int)source.Height))
+            {
+                using (var graphics = Graphics.FromImage(cutOut)) { graphics.DrawImage(image, -source.X, -source.Y, image.Width, image.Height); }
                 options.Graphics.DrawImage(cutOut, pixelTargetRect);
+            }
             options.Graphics.DrawRectangle(Pens.LightGray, Rectangle.Truncate(pixelTargetRect));
         }
     }

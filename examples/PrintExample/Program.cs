@@ -12,8 +12,17 @@ namespace PrintExample
         [STAThread]
         static void Main( string[] args )
         {
-            if ( args.Length > 1 && args[1] == "preview" ) { Settings.Default.ShowPreview = true; }
-            ImagePrinter.PrintFile( args[0] );
+            bool preview = args.Length > 1 && args[1] == "preview" && !Settings.Default.ShowPreview;
+            if ( preview ) { Settings.Default.ShowPreview = true; }
+            try
+            {
+                ImagePrinter.PrintFile( args[0] );
+            }
+            finally
+            {
+                // The preview form saves the settings on closing: the word's ShowPreview is not kept.
+                if ( preview ) { Settings.Default.ShowPreview = false; Settings.Default.Save(); }
+            }
         }
     }
 }

@@ -55,23 +55,43 @@ namespace Mars.Printing.Tests
             return runs;
         }
 
-        [Fact]
-        public void PrintLaysOutEightCutOuts()
+        /// <summary>Prints a red photo of the given size and returns the page.</summary>
+        static Bitmap PrintRedPhoto( int width, int height )
         {
-            using ( var photo = new Bitmap( 400, 300 ) )
+            using ( var photo = new Bitmap( width, height ) )
             {
                 using ( var g = Graphics.FromImage( photo ) ) { g.Clear( Color.Red ); }
                 var printer = new ImagePrinter( photo, new PageSettings() );
                 var controller = new BitmapPrintController();
                 printer.Document.PrintController = controller;
                 printer.Print();
-
-                Bitmap page = Assert.Single( controller.Pages );
-                Assert.Equal( new[] { Tuple.Create( 0, 50 ), Tuple.Create( 50, 50 ), Tuple.Create( 100, 25 ), Tuple.Create( 125, 25 ) }, RedRuns( page, 10 ) );
-                Assert.Equal( new[] { Tuple.Create( 0, 50 ), Tuple.Create( 50, 50 ) }, RedRuns( page, 40 ) );
-                Assert.Equal( new[] { Tuple.Create( 0, 35 ), Tuple.Create( 35, 35 ), Tuple.Create( 70, 35 ), Tuple.Create( 105, 35 ) }, RedRuns( page, 90 ) );
-                Assert.Empty( RedRuns( page, 97 ) );
+                return Assert.Single( controller.Pages );
             }
+        }
+
+        [Fact]
+        public void PrintLaysOutEightCutOuts()
+        {
+            Bitmap page = PrintRedPhoto( 400, 300 );
+            Assert.Equal( new[] { Tuple.Create( 0, 50 ), Tuple.Create( 50, 50 ), Tuple.Create( 100, 25 ), Tuple.Create( 125, 25 ) }, RedRuns( page, 10 ) );
+            Assert.Equal( new[] { Tuple.Create( 0, 50 ), Tuple.Create( 50, 50 ) }, RedRuns( page, 40 ) );
+            Assert.Equal( new[] { Tuple.Create( 0, 35 ), Tuple.Create( 35, 35 ), Tuple.Create( 70, 35 ), Tuple.Create( 105, 35 ) }, RedRuns( page, 90 ) );
+            Assert.Empty( RedRuns( page, 97 ) );
+        }
+
+        [Fact]
+        public void PortraitPhotoLeavesTheCutOutsOutsideItEmpty()
+        {
+            Bitmap page = PrintRedPhoto( 300, 500 );
+            Assert.Equal( new[] { Tuple.Create( 10, 30 ), Tuple.Create( 60, 30 ), Tuple.Create( 103, 20 ), Tuple.Create( 128, 20 ) }, RedRuns( page, 10 ) );
+            Assert.Equal( new[] { Tuple.Create( 4, 27 ), Tuple.Create( 39, 27 ), Tuple.Create( 74, 27 ), Tuple.Create( 109, 27 ) }, RedRuns( page, 90 ) );
+        }
+
+        [Fact]
+        public void PrintUsesTheCopiesOfThePageSettings()
+        {
+            var printer = new ImagePrinter( new Bitmap( 4, 3 ), new PageSettings { PrinterSettings = { Copies = 2 } } );
+            Assert.Equal( 2, printer.Document.PrinterSettings.Copies );
         }
 
         [Fact]
