@@ -100,7 +100,7 @@ namespace SqlServerStandIn
                     Byte( 0x68 );
                     Byte( 1 );
                 }
-                else if ( type == typeof( DateTime ) )
+                else if ( type == typeof( DateTime ) || type == typeof( DateOnly ) )
                 {
                     types[i] = 0x6F;
                     Byte( 0x6F );
@@ -155,7 +155,7 @@ namespace SqlServerStandIn
                         break;
                     case 0x6F:
                         if ( value == null ) { Byte( 0 ); break; }
-                        TimeSpan since = (DateTime)value - SqlEpoch;
+                        TimeSpan since = reader.GetDateTime( i ) - SqlEpoch;
                         Byte( 8 );
                         Int( since.Days );
                         Int( (int)Math.Round( ( since - TimeSpan.FromDays( since.Days ) ).TotalMilliseconds * 0.3 ) );

@@ -145,6 +145,7 @@ namespace Renrato.Tests
             XmlNodeList days = Site.Rows( File.ReadAllText( file ), "//rs:data/z:row" );
             Assert.Equal( 3, days.Count );
             Assert.Equal( "3", ( (XmlElement)days[2] ).GetAttribute( "venddays" ) );
+            Assert.Equal( "2033-01-03T00:00:00", ( (XmlElement)days[2] ).GetAttribute( "dodate" ) );
         }
 
         [Fact]

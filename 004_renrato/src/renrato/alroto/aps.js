@@ -41,7 +41,7 @@ function apsSave(mode) {
   document.querySelectorAll('[data-field]').forEach(function (i) { xml += attr(i.dataset.field, i.value); });
   xml += attr('editmode', mode) + '>';
   document.querySelectorAll('#lines tr[data-mode]').forEach(function (tr) {
-    if (tr.dataset.mode == '3' && dropDeleted) return;
+    if (mode == 3 || (tr.dataset.mode == '3' && dropDeleted)) return; // a deleted record takes its lines along
     xml += '<z:row' + attr('seqno', tr.dataset.seqno) + attr('editmode', tr.dataset.mode);
     tr.querySelectorAll('[data-line]').forEach(function (i) { xml += attr(i.dataset.line, i.value); });
     xml += '/>';
