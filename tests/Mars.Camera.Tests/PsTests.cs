@@ -89,6 +89,22 @@ namespace Mars.Camera.Tests
         }
 
         [Fact]
+        public void LoweringTheResolutionInTheFormTakesSuperfineAway()
+        {
+            using ( var camera = new PsCamera( new CameraInfo( PsSdk.RemoteCamera.Name ) ) )
+            using ( var form = new CameraSettingsFormId() )
+            {
+                form.SetCamera( camera );
+                var quality = Find<ComboBox>( form, "cbImageQuality" );
+                quality.SelectedItem = "Superfine";
+                Find<ComboBox>( form, "cbResolution" ).SelectedItem = "640x480";
+                Assert.Equal( new[] { "Normal", "Fine" }, quality.Items.Cast<string>() );
+                Assert.Equal( "Fine", quality.SelectedItem );
+                Assert.Equal( "Fine", camera.ParametersData.ImageQuality_Gui );
+            }
+        }
+
+        [Fact]
         public void PsProgramConnectsCapturesThroughTheShutterAndRunsAeAf()
         {
             var builder = new ContainerBuilder();

@@ -51,11 +51,9 @@ namespace Mars.quariVia.Ps
                 form.CmdKey += OnCmdKey;
                 form.FormClosed += ( s, e ) =>
                 {
-                    PsSettings.Default.CameraSettingsLocation = form.Location;
                     form = null;
                     formVisible.OnNext( false );
                 };
-                if ( !PsSettings.Default.CameraSettingsLocation.IsEmpty ) { form.Location = PsSettings.Default.CameraSettingsLocation; }
             }
             form.SetCamera( controller.Value.CurrentCamera );
             form.SetLocked( locked );

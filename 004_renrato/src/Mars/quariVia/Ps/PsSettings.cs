@@ -9,7 +9,7 @@ namespace Mars.quariVia.Ps
         public PsSettingsProvider() : base( PSModuleAppSettings.PsModuleId ) { }
     }
 
-    /// <summary>The PS module's settings: the red-eye lamp set on each connection, and where the camera settings form stands.</summary>
+    /// <summary>The PS module's settings: the red-eye lamp set on each connection.</summary>
     [SettingsProvider( typeof( PsSettingsProvider ) )]
     public sealed class PsSettings : ApplicationSettingsBase
     {
@@ -19,9 +19,6 @@ namespace Mars.quariVia.Ps
 
         [UserScopedSetting, DefaultSettingValue( "" )]
         public string RedEyeLamp { get { return (string)this["RedEyeLamp"]; } set { this["RedEyeLamp"] = value; } }
-
-        [UserScopedSetting, DefaultSettingValue( "0, 0" )]
-        public System.Drawing.Point CameraSettingsLocation { get { return (System.Drawing.Point)this["CameraSettingsLocation"]; } set { this["CameraSettingsLocation"] = value; } }
     }
 
     public class PSModuleAppSettings : ModuleAppSettings
@@ -31,7 +28,6 @@ namespace Mars.quariVia.Ps
         public PSModuleAppSettings()
         {
             AddConfigSettings( PropertiesFor<PsSettings>().Property( _ => _.RedEyeLamp ).GetNames(), SettingsType.Config );
-            AddConfigSettings( PropertiesFor<PsSettings>().Property( _ => _.CameraSettingsLocation ).GetNames(), SettingsType.User );
         }
 
         public override string ModuleId { get { return PsModuleId; } }

@@ -47,7 +47,7 @@ namespace Mars.quariVia.Ps.Camera
 
         public int Resolution_Camera { get { return ResolutionList.Parameters.IndexOf( Resolution_Gui ); } }
 
-        /// <summary>Raised when a value was changed on the camera itself.</summary>
+        /// <summary>Raised when the camera's values changed: on the camera itself, or after a value was sent to it.</summary>
         public event EventHandler PropertyChangedByCamera = ( s, e ) => { };
 
         public void OnPropertyChangedByCamera()

@@ -71,6 +71,7 @@ namespace Mars.quariVia.Ps.Camera
                     break;
             }
             ReadValues();
+            ParametersData.OnPropertyChangedByCamera();
         }
 
         public override void Release( string jpegFile ) { sdk.Release( jpegFile ); }
