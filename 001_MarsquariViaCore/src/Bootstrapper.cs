@@ -54,6 +54,8 @@ namespace Mars.quariVia.Core
             if ( !CheckLicense() ) { return; }
             MainForm form = mainForm.Value;
             presenter.SetMainForm( form );
+            // The current profile is announced at start as after a selection, so its name shows.
+            if ( !string.IsNullOrEmpty( Settings.Default.Profile ) ) { foreach ( var module in appInfo.ModulesSettings ) { module.ProfileChangedCallback( Settings.Default.Profile ); } }
             form.Shown += ( s, e ) => new CommandLineMessageHandler( messageHandler ).Handle( new CommandLineMessage( parameters ) );
             TwainMessenger.Instance.Start( Settings.Default.TwainPort );
             messenger.StartListening();

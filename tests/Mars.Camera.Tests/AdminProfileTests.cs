@@ -84,6 +84,31 @@ namespace Mars.Camera.Tests
         }
 
         [Fact]
+        public void ProfilesStoreTheWindowsPlaceAndSize()
+        {
+            var messages = new Messages();
+            using ( var app = new Running( b => b.RegisterInstance( messages ).As<IMessagingService>() ) )
+            {
+                var profiles = app.Container.Resolve<IProfilesService>();
+                var created = new Rectangle( 40, 30, 900, 700 );
+                var updated = new Rectangle( 60, 50, 850, 680 );
+                var button = app.Button( "Profile" );
+                app.Form.Bounds = created;
+                messages.Inputs.Enqueue( "Desk" );
+                app.MenuItem( "Admin", "New profile" ).PerformClick();
+                PumpUntil( () => button.HeaderText == "Profile: Desk", "the new profile's name" );
+                Assert.Equal( created, app.Form.Bounds );
+
+                app.Form.Bounds = updated;
+                app.MenuItem( "Admin", "Update profile" ).PerformClick();
+                app.Form.Bounds = created;
+                profiles.Apply( "Desk" );
+                PumpUntil( () => app.Form.Bounds == updated, "the updated profile's window bounds" );
+                profiles.Delete( "Desk" );
+            }
+        }
+
+        [Fact]
         public void ClosingHidesToTheTrayUnlessExiting()
         {
             CoreSettings.Default.HideToTray = true;

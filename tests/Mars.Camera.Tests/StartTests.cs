@@ -33,6 +33,41 @@ namespace Mars.Camera.Tests
         }
 
         [Fact]
+        public void ProgramStartedWithAProfileShowsItsName()
+        {
+            Settings.Default.Profile = "Studio";
+            Settings.Default.CameraName = "@device:standin:camera0";
+            Settings.Default.Save();
+            string caption = null;
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += ( s, e ) =>
+            {
+                MainForm form = Application.OpenForms.OfType<MainForm>().FirstOrDefault( f => f.Visible );
+                CommandLink profile = form?.RightPanel.Controls[0].Controls.OfType<CommandLink>().FirstOrDefault( b => b.HeaderText.StartsWith( "Profile" ) );
+                if ( profile == null || ( profile.HeaderText == "Profile" && waited.Elapsed.TotalSeconds < 10 ) ) { return; }
+                timer.Stop();
+                caption = profile.HeaderText;
+                form.Close();
+            };
+            try
+            {
+                using ( IContainer container = new Mars.quariVia.Wdm.Gui.Application().BuildContainer( new string[0] ) )
+                {
+                    AnswerDialogs<WinFormDemoMode>( DialogResult.OK );
+                    timer.Start();
+                    container.Resolve<Bootstrapper>().Run();
+                }
+            }
+            finally
+            {
+                Settings.Default.Profile = Settings.Default.CameraName = "";
+                Settings.Default.Save();
+            }
+            Assert.Equal( "Profile: Studio", caption );
+        }
+
+        [Fact]
         public void WebcamStartsWithMenusButtonsAndLiveCamera()
         {
             ProtectionStatus.DemoMode = true;

@@ -92,6 +92,32 @@ namespace Mars.Camera.Tests
         }
 
         [Fact]
+        public void TheOnlyCameraLostAndBackReconnectsByItself()
+        {
+            string other = Path.Combine( Root, "cameras", "unplugged-1" ), unplugged = Path.Combine( Root, "cameras", "unplugged-0" );
+            File.WriteAllText( other, "" );
+            try
+            {
+                using ( var app = new Running() )
+                {
+                    File.WriteAllText( unplugged, "" );
+                    PumpUntil( () => !app.Presenter.IsCameraConnected && !app.Button( "Capture to file" ).Enabled, "the camera shown as disconnected" );
+                    var away = System.Diagnostics.Stopwatch.StartNew();
+                    PumpUntil( () => away.Elapsed.TotalSeconds > 3, "the camera list's next look" );
+                    File.Delete( unplugged );
+                    PumpUntil( () => app.Presenter.IsCameraConnected && app.Button( "Capture to file" ).Enabled, "the camera connected again" );
+                    Assert.Equal( "@device:standin:camera0", app.Controller.CurrentCameraID );
+                }
+            }
+            finally
+            {
+                File.Delete( unplugged );
+                File.Delete( other );
+                CoreSettings.Default.CameraName = "";
+            }
+        }
+
+        [Fact]
         public void FormatFormAppliesAndKeepsTheResolutions()
         {
             using ( var app = new Running() )

@@ -14,7 +14,7 @@ namespace Mars.quariVia.Core.Profiles
     /// <summary>
     /// Named copies of the modules' settings, each a file in the Profiles folder beside the
     /// settings. Applying one sets its values and makes it current; a Config setting changed
-    /// afterwards marks the current profile modified.
+    /// afterwards (set to another value) marks the current profile modified.
     /// </summary>
     class ProfilesService : IProfilesService
     {
@@ -27,7 +27,7 @@ namespace Mars.quariVia.Core.Profiles
             modules = appInfo.ModulesSettings;
             foreach ( ModuleAppSettings module in modules )
             {
-                module.ModuleSettings.PropertyChanged += ( s, e ) => SettingChanged( module, e.PropertyName );
+                module.ModuleSettings.SettingChanging += ( s, e ) => { if ( !Equals( module.ModuleSettings[e.SettingName], e.NewValue ) ) { SettingChanged( module, e.SettingName ); } };
             }
         }
 
@@ -44,6 +44,10 @@ namespace Mars.quariVia.Core.Profiles
 
         public void Create( string name, SettingsType[] types )
         {
+            foreach ( ModuleAppSettings module in modules ) { module.ProfileSavingCallback(); }
+            // The modules' ProfileSaving handlers are posted to the UI thread: they store what they
+            // keep (the window's place and size) before the values are read.
+            System.Windows.Forms.Application.DoEvents();
             var profile = new XElement( "profile", new XAttribute( "types", string.Join( ",", types ) ), new XAttribute( "stored", DateTime.Now.ToString( "o" ) ) );
             foreach ( ModuleAppSettings module in modules )
             {
@@ -90,7 +94,6 @@ namespace Mars.quariVia.Core.Profiles
 
         public void Update( string name )
         {
-            foreach ( ModuleAppSettings module in modules ) { module.ProfileSavingCallback(); }
             Create( name, ProfileInfo( name ).Types );
             modified = false;
             foreach ( ModuleAppSettings module in modules ) { module.ProfileUpdatedCallback( name ); }

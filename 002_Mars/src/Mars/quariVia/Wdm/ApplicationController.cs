@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reactive;
 using System.Threading;
+using System.Threading.Tasks;
 using AForge.Video;
 using AForge.Video.DirectShow;
 using Mars.Common.Cameras;
@@ -86,7 +87,16 @@ namespace Mars.quariVia.Wdm
 
         private void OnPlayingFinished( object sender, ReasonToFinishPlaying reason )
         {
-            if ( reason == ReasonToFinishPlaying.DeviceLost ) { reconnectRequested.OnNext( Unit.Default ); }
+            if ( reason != ReasonToFinishPlaying.DeviceLost ) { return; }
+            // The lost device is closed, off its own thread, so that the camera shows as disconnected
+            // and comes back by itself when it is plugged in again; a capture waiting for it ends.
+            Interlocked.Exchange( ref pendingCapture, null )?.Invoke( null );
+            Task.Run( () =>
+            {
+                Stop();
+                statusService.Update( Core.Properties.Resources.Status_NoCamera );
+                reconnectRequested.OnNext( Unit.Default );
+            } );
         }
 
         protected override void ReleaseShutter( Action<string> pictureFile )
