@@ -55,7 +55,8 @@ namespace Mars.quariVia.Core
             MainForm form = mainForm.Value;
             presenter.SetMainForm( form );
             // The current profile is announced at start as after a selection, so its name shows.
-            if ( !string.IsNullOrEmpty( Settings.Default.Profile ) ) { foreach ( var module in appInfo.ModulesSettings ) { module.ProfileChangedCallback( Settings.Default.Profile ); } }
+            string profile = Settings.Default.Profile;
+            if ( !string.IsNullOrEmpty( profile ) ) { foreach ( var module in appInfo.ModulesSettings ) { module.ProfileChangedCallback( profile ); } }
             form.Shown += ( s, e ) => new CommandLineMessageHandler( messageHandler ).Handle( new CommandLineMessage( parameters ) );
             TwainMessenger.Instance.Start( Settings.Default.TwainPort );
             messenger.StartListening();
