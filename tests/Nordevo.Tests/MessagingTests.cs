@@ -149,6 +149,20 @@ namespace Nordevo.Tests
         }
 
         [Fact]
+        public void HandlerMayUnsubscribeItselfDuringDelivery()
+        {
+            var messenger = new GeneralMessenger();
+            var got = new List<string>();
+            Action<string> once = null;
+            once = s => { got.Add("once"); messenger.Unsubscribe("k", once); };
+            messenger.Subscribe("k", once);
+            messenger.Subscribe("k", new Action<string>(s => got.Add("other")));
+            messenger.NotifyAll("k", "x");
+            messenger.NotifyAll("k", "x");
+            Assert.Equal(new[] { "once", "other", "other" }, got);
+        }
+
+        [Fact]
         public void NullCallbackIsIgnored()
         {
             var messenger = new TypeMessenger();

@@ -21,7 +21,7 @@ namespace Nordevo.Framework.Core
         {
             Type classType = typeof(T);
 
-            lock (classType)
+            lock (cache)
             {
                 if (!cache.ContainsKey(classType))
                 {

@@ -65,11 +65,12 @@ namespace Nordevo.Framework.Core.Messaging
         }
 
         /// <summary>
-        /// The handler list is the live list from the map, not a copy, so subscribing or
-        /// unsubscribing during delivery changes what is iterated.
+        /// Iterates a copy of the handler list taken under the map's lock on the calling thread, so
+        /// subscribing or unsubscribing during delivery does not change what is iterated.
         /// </summary>
         protected virtual void DoCallback(List<WeakAction> actions, bool isAsyn, params object[] args)
         {
+            if (actions != null) lock (_messageToActionsMap._map) actions = new List<WeakAction>(actions);
             Action action = () =>
             {
                 actions.ForEach(weakAction =>
@@ -103,7 +104,7 @@ namespace Nordevo.Framework.Core.Messaging
             /// Keys are compared with the key type's default equality, so equal keys share one
             /// list.
             /// </summary>
-            private readonly Dictionary<T1, List<WeakAction>> _map = new Dictionary<T1, List<WeakAction>>();
+            internal readonly Dictionary<T1, List<WeakAction>> _map = new Dictionary<T1, List<WeakAction>>();
 
             internal void AddAction(T1 msg, Delegate action)
             {
@@ -172,8 +173,8 @@ namespace Nordevo.Framework.Core.Messaging
             }
 
             /// <summary>
-            /// Reads the map without taking the lock and drops a key whose list is empty, so
-            /// NotifyAll sees null instead of an empty list.
+            /// Reads the map under its lock and drops a key whose list is empty, so NotifyAll sees
+            /// null instead of an empty list.
             /// </summary>
             internal List<WeakAction> this[T1 msg]
             {
@@ -181,17 +182,20 @@ namespace Nordevo.Framework.Core.Messaging
                 {
                     if (msg == null) return null;
 
-                    if (!_map.ContainsKey(msg)) return null;
-
-                    List<WeakAction> actions = _map[msg];
-
-                    if (actions == null || actions.Count == 0)
+                    lock (_map)
                     {
-                        _map.Remove(msg);
-                        return null;
-                    }
+                        if (!_map.ContainsKey(msg)) return null;
 
-                    return actions;
+                        List<WeakAction> actions = _map[msg];
+
+                        if (actions == null || actions.Count == 0)
+                        {
+                            _map.Remove(msg);
+                            return null;
+                        }
+
+                        return actions;
+                    }
                 }
             }
         }

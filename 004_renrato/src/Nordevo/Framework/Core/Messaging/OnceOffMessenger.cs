@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Nordevo.Framework.Core.Messaging
 {
     /// <summary>
-    /// Each key's handlers are called once and then removed from the shared list, so a later notify
-    /// for that key finds nothing.
+    /// Each key's handlers are taken from the shared list and called once, so a later notify for
+    /// that key finds nothing.
     /// </summary>
     public class OnceOffMessenger : GeneralMessenger
     {
@@ -13,14 +13,20 @@ namespace Nordevo.Framework.Core.Messaging
         {
             Action action = () =>
             {
-                // Removing index 0 only after the call keeps a handler in the list while it runs;
-                // if it throws, it and the handlers after it stay.
-                while (actions.Count > 0)
+                // Each handler is taken out of the shared list under the map's lock before it is
+                // called, so two deliveries for one key never both call it; if it throws, the
+                // handlers after it stay.
+                while (true)
                 {
-                    var weakAction = actions[0];
+                    WeakAction weakAction;
+                    lock (_messageToActionsMap._map)
+                    {
+                        if (actions.Count == 0) break;
+                        weakAction = actions[0];
+                        actions.RemoveAt(0);
+                    }
                     var call = weakAction.CreateAction();
                     if (IsMatchParam(call, args)) call.DynamicInvoke(args);
-                    actions.RemoveAt(0);
                 }
             };
 
