@@ -53,8 +53,9 @@ namespace Renrato.Tests
             Assert.DoesNotContain( "ok:", refused );
             Assert.Equal( 1, Convert.ToInt32( Site.Scalar( "select count(*) from apspartneri where partner='PT'" ) ) );
 
-            Assert.Equal( "ok:PT", Site.Post( "apspartneredititem.aspx?save=1", Site.Rowset( "partner='PT' editmode='3'", "" ).OuterXml ) );
+            Assert.Equal( "ok:PT", Site.Post( "apspartneredititem.aspx?save=1", Site.Rowset( "partner='PT' editmode='3'", members ).OuterXml ) );
             Assert.Equal( 0, Convert.ToInt32( Site.Scalar( "select count(*) from apspartnerh where partner='PT'" ) ) );
+            Assert.Equal( 0, Convert.ToInt32( Site.Scalar( "select count(*) from apspartneri where partner='PT'" ) ) );
         }
 
         [Fact]

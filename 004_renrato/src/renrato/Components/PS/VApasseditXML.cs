@@ -80,6 +80,10 @@ namespace renrato.Components.PS
 				dodt=TypeCheck.SubString(nNode.GetAttribute("dodt"),0,10);
 				sdate=TypeCheck.SubString(nNode.GetAttribute("sdate"),0,10);
 				edate=TypeCheck.SubString(nNode.GetAttribute("edate"),0,10);
+				// The dates are cut after the quotes were doubled, so they go as parameters.
+				Command1.Parameters.AddWithValue("@dodt",dodt);
+				Command1.Parameters.AddWithValue("@sdate",sdate);
+				Command1.Parameters.AddWithValue("@edate",edate);
 				if(nNode.GetAttribute("passetno").Length ==0)
 				{
 					if(nNode.GetAttribute("dodt").Length==0)
@@ -101,8 +105,8 @@ namespace renrato.Components.PS
 				{
 					case "1":         
 							Command1.CommandText ="insert apsprodassessh(passetno,dodt,doby,sdate,edate,remark,note1,createby,createdt,lasteditby,lasteditdt) values(" +
-								"N'" +passetno+ "',N'"+dodt+ "'," +
-								"N'"+nNode.GetAttribute("doby")+ "',N'"+sdate+ "',N'"+edate+ "'," +
+								"N'" +passetno+ "',@dodt," +
+								"N'"+nNode.GetAttribute("doby")+ "',@sdate,@edate," +
 								"N'"+nNode.GetAttribute("remark")+ "',N'"+nNode.GetAttribute("note1")+ "',"+
 								"N'"+nNode.GetAttribute("createby")+ "',getdate()," +
 								"N'"+nNode.GetAttribute("lasteditby")+ "'," +
@@ -124,8 +128,8 @@ namespace renrato.Components.PS
 							}
 							break;
 					case "2"://修改表頭				
-							strsql="update apsprodassessh set dodt=N'"+dodt+ "',doby=N'"+nNode.GetAttribute("doby")+ "'," +
-								"sdate=N'"+sdate+ "',edate=N'"+edate+ "'," +
+							strsql="update apsprodassessh set dodt=@dodt,doby=N'"+nNode.GetAttribute("doby")+ "'," +
+								"sdate=@sdate,edate=@edate," +
 								"remark=N'"+nNode.GetAttribute("remark")+ "'," +
 								"note1=N'"+nNode.GetAttribute("note1")+ "'," +				
 								"lasteditby=N'"+nNode.GetAttribute("lasteditby")+ "'," +

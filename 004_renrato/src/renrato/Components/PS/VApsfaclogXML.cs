@@ -54,7 +54,7 @@ namespace renrato.Components.PS
         {
           case "1":
                   strsql = "insert apsfaclogh(yearno,monthno,dodt,doby,totaldays,remark,createby,createdt,lasteditby,lasteditdt) values('" + 
-                    yearno + "','" + monthno + "','" + dodt + "'," +
+                    yearno + "','" + monthno + "',@dodt," +
                     "N'" + nNode.GetAttribute("doby") + "',@totaldays," + 
                     "N'" + nNode.GetAttribute("remark") +  "'," + 
                     "'" + nNode.GetAttribute("createby") + "',getdate()," + 
@@ -63,16 +63,18 @@ namespace renrato.Components.PS
                   
                           cmd.CommandText = strsql;
                           cmd.Parameters.AddWithValue("@totaldays", nNode.GetAttribute("totaldays"));
+                          cmd.Parameters.AddWithValue("@dodt", dodt);
                           cmd.ExecuteNonQuery();
                       break;
                   case "2":
                   strsql = "update apsfaclogh set totaldays=@totaldays," +
-                    "dodt='" + dodt + "',doby=N'" + nNode.GetAttribute("doby") + "'," + 
+                    "dodt=@dodt,doby=N'" + nNode.GetAttribute("doby") + "'," + 
                     "remark=N'" + nNode.GetAttribute("remark") + "'," +
                     "lasteditby='" + nNode.GetAttribute("lasteditby") + "',lasteditdt=getdate() where " + 
                     "monthno='" + monthno + "' and yearno='" + yearno + "'";
                   cmd.CommandText = strsql;
                   cmd.Parameters.AddWithValue("@totaldays", nNode.GetAttribute("totaldays"));
+                  cmd.Parameters.AddWithValue("@dodt", dodt);
                   cmd.ExecuteNonQuery();
                   break;
                 case "3":

@@ -99,8 +99,8 @@ namespace renrato.Components.PS
 			string seqno = "";
 			string pssetno = "";
 
-            // A plain command, not a transaction one, yet it is committed or rolled back below.
-            SqlCommand lCmd = hl.DataAccessLayer.SqlHelper.GetCommand1(DBStr);
+            // A transaction command, so a failing row rolls back the rows saved before it.
+            SqlCommand lCmd = hl.DataAccessLayer.SqlHelper.GetTranCommand1(DBStr);
 
             try
             {

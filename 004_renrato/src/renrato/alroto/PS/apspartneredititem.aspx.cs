@@ -58,8 +58,8 @@ namespace renrato.alroto.PS
                     //清除详细资料
                     cmd.CommandText = "delete apspartneri where partner='" + partner + "'";
                     cmd.ExecuteNonQuery();
-                    //详细资料
-					XmlNodeList xmlNodes = xmlDoc.SelectNodes(@"//z:row/z:row",nsmgr);
+                    //详细资料 (none are written back under a deleted header)
+					XmlNodeList xmlNodes = xmlDoc.SelectNodes(@"//z:row[not(@editmode='3')]/z:row",nsmgr);
                     for (int i = 0; i < xmlNodes.Count; i++)
                     {
                         xmlRoot = (XmlElement)xmlNodes[i];
