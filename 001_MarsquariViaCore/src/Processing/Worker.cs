@@ -220,13 +220,16 @@ namespace Mars.quariVia.Core.Processing
                             // must use or copy it within Receive.
                             destination.Receive( context );
 
+                            // A processed clone that replaced the preview is not freed by the usings.
+                            if ( context.Preview != preview ) context.Preview.Dispose();
+
                             return CaptureResult.Success;
                         }
                     }
                     catch ( ExternalException )
                     {
                         // GDI+ load failures are reported to the user and not rethrown, so the
-                        // call then reaches the final return below.
+                        // call then reaches the final return below, which reports the failure.
                         messagingService.Error( Resources.LoadFileError );
                     }
                     finally
@@ -251,7 +254,7 @@ namespace Mars.quariVia.Core.Processing
                 }
             }
 
-            return CaptureResult.Success;
+            return CaptureResult.Fail;
         }
 
         /// <summary>

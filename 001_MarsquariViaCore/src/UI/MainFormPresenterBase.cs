@@ -911,7 +911,7 @@ namespace Mars.quariVia.Core.UI
 		    // below always run.
 		    try
 		    {
-                cameraSettingsUIstate.Dispose();
+                cameraSettingsUIstate?.Dispose();
                 ApplicationController.Stop();
 		    }
 		    catch

@@ -170,7 +170,7 @@ namespace Mars.quariVia.Core.UI
             if ( isSeparator )
             {
                 // A MenuItem captioned "-" is drawn by Windows Forms as a separator line.
-                menuItem = new MenuItem( "-" );
+                menuItem = new MenuItem( "-" ) { Visible=Visible, Enabled=Enabled };
             }
             else
             {
