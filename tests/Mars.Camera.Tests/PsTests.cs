@@ -69,6 +69,11 @@ namespace Mars.Camera.Tests
                 form.SetLocked( true );
                 Assert.False( zoom.Enabled );
                 Assert.False( Find<ComboBox>( form, "cbRedEyeCorr" ).Enabled );
+
+                form.SetLocked( false );
+                camera.Dispose();
+                Find<ComboBox>( form, "cbFlashMode" ).SelectedItem = "On";
+                Assert.Single( camera.Sent );
             }
         }
 

@@ -20,11 +20,12 @@ namespace Gui.Ps
 
         /// <summary>
         /// Detaches both handlers from the previous camera before switching, so an old camera can
-        /// no longer drive this form. Passing null only detaches, and the controls keep their last
-        /// values.
+        /// no longer drive this form. Passing null only detaches and leaves user input off until
+        /// LoadProperty runs for a camera again; the controls keep their last values.
         /// </summary>
         public void SetCamera(AbstractCamera camera)
         {
+            isAcceptUserInput = false;
             if (this.camera != null)
             {
                 this.camera.ParametersData.PropertyChangedByCamera -= ParametersData_PropertyChangedByCamera;
