@@ -144,16 +144,14 @@ namespace Mars.quariVia.Core.Processing
                 // held meanwhile, so incoming preview frames wait until the dialog closes.
                 if ( imageProcessor.NeedManualProcess() )
                 {
-                    Action action = () =>
+                    uiScheduler.ScheduleAndWait( () =>
                     {
                         using ( var processingForm = imageProcessorFormFactory( imageProcessor ) )
                         {
-                            processingForm.SetAsDefaultPressed += IpFormSetAsDefaultPressed;
+                            processingForm.SetAsDefaultPressed += ProcessingFormSetAsDefaultPressed;
                             processingForm.ShowDialog();
                         }
-                    };
-
-                    uiScheduler.ScheduleAndWait( action );
+                    } );
 
                     // Any result other than Success aborts the capture. CloseApp is passed
                     // through, and everything else becomes Fail.
@@ -209,9 +207,9 @@ namespace Mars.quariVia.Core.Processing
 
                             if ( coreSettings.EnableImageProcessing )
                             {
-                                var useResult = ProcessCapturedImageProcessing( context );
-                                if ( !useResult.IsSuccessful() )
-                                    return useResult;
+                                var processingResult = ProcessCapturedImageProcessing( context );
+                                if ( !processingResult.IsSuccessful() )
+                                    return processingResult;
                             }
 
                             ApplyProcessors( context, ProcessorMode.CapturingPostProcess );
@@ -278,7 +276,7 @@ namespace Mars.quariVia.Core.Processing
         /// Saving as default requires admin rights. If the request is denied, the processor
         /// settings are not saved.
         /// </summary>
-        void IpFormSetAsDefaultPressed( object sender, ImageProcessorEventArgs e )
+        void ProcessingFormSetAsDefaultPressed( object sender, ImageProcessorEventArgs e )
         {
             if ( !authService.RequestAdminRights() )
                 return;

@@ -35,7 +35,6 @@ using Mars.quariVia.Core.Protection;
 using Mars.quariVia.Core.Services;
 using Mars.quariVia.Core.UI.InfoBar;
 using Mars.quariVia.Core.ImageProcessing;
-using IDisposable = System.IDisposable;
 
 namespace Mars.quariVia.Core.UI
 {
@@ -397,7 +396,7 @@ namespace Mars.quariVia.Core.UI
 
 		protected virtual void CreateMainMenuItems()
 		{
-			var mabuFile = new MenuItemAdapter(Resources.Main_MenuFile)
+			var menuFile = new MenuItemAdapter(Resources.Main_MenuFile)
 			{
 				Items = {
                     (miOptions = new MenuItemAdapter(Resources.Main_MenuOptions, null, OnOptionsClick)
@@ -432,23 +431,23 @@ namespace Mars.quariVia.Core.UI
 					new MenuItemSeparator(),
                     new MenuItemAdapter("10%", null, (s, e) => SetPreviewSize(10))
                     {
-                        ShortcutKeys = Keys.LButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D1 | Keys.Alt
                     },
                     new MenuItemAdapter("25%", null, (s, e) => SetPreviewSize(25))
                     {
-                        ShortcutKeys = Keys.RButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D2 | Keys.Alt
                     },
                     new MenuItemAdapter("33%", null, (s, e) => SetPreviewSize(33))
                     {
-                        ShortcutKeys = Keys.LButton | Keys.RButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D3 | Keys.Alt
                     },
                     new MenuItemAdapter("50%", null, (s, e) => SetPreviewSize(50))
                     {
-                        ShortcutKeys = Keys.MButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D4 | Keys.Alt
                     },
                     new MenuItemAdapter("75%", null, (s, e) => SetPreviewSize(75))
                     {
-                        ShortcutKeys = Keys.LButton | Keys.MButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D5 | Keys.Alt
                     },
                     new MenuItemAdapter(Resources.Main_MenuActualSize, null, (s, e) => SetPreviewSize(100))
                     {
@@ -456,28 +455,28 @@ namespace Mars.quariVia.Core.UI
                     },
                     new MenuItemAdapter("150%", null, (s, e) => SetPreviewSize(150))
                     {
-                        ShortcutKeys = Keys.RButton | Keys.MButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D6 | Keys.Alt
                     },
                     new MenuItemAdapter("200%", null, (s, e) => SetPreviewSize(200))
                     {
-                        ShortcutKeys = Keys.LButton | Keys.RButton | Keys.MButton | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D7 | Keys.Alt
                     },
                     new MenuItemAdapter("250%", null, (s, e) => SetPreviewSize(250))
                     {
-                        ShortcutKeys = Keys.Back | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D8 | Keys.Alt
                     },
                     new MenuItemAdapter("300%", null, (s, e) => SetPreviewSize(300))
                     {
-                        ShortcutKeys = Keys.LButton | Keys.Back | Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D9 | Keys.Alt
                     },
                     new MenuItemAdapter("400%", null, (s, e) => SetPreviewSize(400))
                     {
-                        ShortcutKeys = Keys.ShiftKey | Keys.Space | Keys.Alt
+                        ShortcutKeys = Keys.D0 | Keys.Alt
                     }
 				}
 			};
 
-			var mabuCamera = new MenuItemAdapter(Resources.Main_MenuCamera)
+			var menuCamera = new MenuItemAdapter(Resources.Main_MenuCamera)
 			{
 				Items = {
                     (miUpdateAeAf = new MenuItemAdapter(Resources.Main_UpdateAeAf, null, (s, e) => UpdateAeAf()) { ShortcutKeys = Keys.F2 }),
@@ -490,7 +489,7 @@ namespace Mars.quariVia.Core.UI
                 }
 			};
 
-			var mabuLiveView = new MenuItemAdapter(Resources.Main_MenuLiveView)
+			var menuLiveView = new MenuItemAdapter(Resources.Main_MenuLiveView)
 			{
 				Items = {
                     (miRotateRight = new MenuItemAdapter(Resources.Main_RotateRight, null, (s, e) => ApplicationController.RotateRight())),
@@ -507,12 +506,12 @@ namespace Mars.quariVia.Core.UI
 				}
 			};
 
-			var mabuAdmin = new MenuItemAdapter(Resources.Main_MenuAdmin)
+			var menuAdmin = new MenuItemAdapter(Resources.Main_MenuAdmin)
 			{
 				Alignment = ToolStripItemAlignment.Right,
 				Items = {
                     (miAdminLockSettings = new MenuItemAdapter(Resources.Main_BlockParameters, null, (s, e) => ToggleLockedMode())),
-                    (miLockOnExit = new MenuItemAdapter(Resources.Main_BlockOnExit, null, (s, e) => ToggleBlockOnExit())),
+                    (miLockOnExit = new MenuItemAdapter(Resources.Main_BlockOnExit, null, (s, e) => ToggleLockOnExit())),
                     (miAdminPassword = new MenuItemAdapter(
                         Resources.Main_Password, Resources.AdminPasswordImage, (s, e) => ChangePassword()
                         )),
@@ -523,7 +522,7 @@ namespace Mars.quariVia.Core.UI
 				}
 			};
 
-			var mabuHelp = new MenuItemAdapter(Resources.HelpImage)
+			var menuHelp = new MenuItemAdapter(Resources.HelpImage)
 			{
 				ContextMenuText = Resources.Main_Help,
 				Alignment = ToolStripItemAlignment.Right,
@@ -541,13 +540,13 @@ namespace Mars.quariVia.Core.UI
 			// The same list feeds the menu bar and, in compact mode, the live view context menu in
 			// SetCompactMode.
 			menuItems = new List<MenuItemAdapter> {
-					mabuFile,
+					menuFile,
 					menuView,
-					mabuCamera,
-					mabuLiveView,
-					mabuAdmin,
+					menuCamera,
+					menuLiveView,
+					menuAdmin,
 					new MenuItemSeparator { Alignment = ToolStripItemAlignment.Right },
-					mabuHelp
+					menuHelp
 			};
 
 		}
@@ -683,9 +682,9 @@ namespace Mars.quariVia.Core.UI
 			Size size = Settings.Default.MainFormSize;
 			// A saved size smaller than the minimum computed in OnLoad is ignored, and the current
 			// size is kept.
-			if (!size.IsEmpty && Settings.Default.MainFormSize.Width >= mainForm.MinimumSize.Width && Settings.Default.MainFormSize.Height >= mainForm.MinimumSize.Height)
+			if (!size.IsEmpty && size.Width >= mainForm.MinimumSize.Width && size.Height >= mainForm.MinimumSize.Height)
 			{
-				mainForm.Size = Settings.Default.MainFormSize;
+				mainForm.Size = size;
 			}
 			mainForm.WindowState = Settings.Default.MainFormWindowState;
 
@@ -1066,7 +1065,7 @@ namespace Mars.quariVia.Core.UI
 
 		private void ShowProcessingSettings()
 		{
-			ImageProcessorModule.ImageProcessor.Configure();
+			ImageProcessor.Configure();
 		}
 
 		public void SetCompactMode(bool isCompactMode)
@@ -1121,7 +1120,7 @@ namespace Mars.quariVia.Core.UI
 			Point p = btnSelectProfile.Location;
 			// The menu opens just below the profile button, using its position in its parent's
 			// coordinates.
-			Point menuLocation = new Point(p.X, btnSelectProfile.Location.Y + btnSelectProfile.Height);
+			Point menuLocation = new Point(p.X, p.Y + btnSelectProfile.Height);
 			ProfilesUI.ShowSelectProfileMenu(menuLocation);
 		}
 
@@ -1149,8 +1148,7 @@ namespace Mars.quariVia.Core.UI
 		{
 			mainForm.SetLocked(value);
 			
-			var resource = value ? Resources.Main_UnblockParameters : Resources.Main_BlockParameters;
-			miAdminLockSettings.SetText(resource);
+			miAdminLockSettings.SetText(value ? Resources.Main_UnblockParameters : Resources.Main_BlockParameters);
 
 			// Locked mode disables admin and configuration entries. The lock toggle itself stays
 			// enabled so it can be unlocked.
@@ -1167,10 +1165,10 @@ namespace Mars.quariVia.Core.UI
 			// Runs after the menu changes; UpdateInterface keeps options and processing off while locked.
 			UpdateInterface();
 
-			ImageProcessorModule.ImageProcessor.LockedMode = value;
+			ImageProcessor.LockedMode = value;
 		}
 
-		private void ToggleBlockOnExit()
+		private void ToggleLockOnExit()
 		{
 			AuthService.ToggleLockOnExit();
 		}
