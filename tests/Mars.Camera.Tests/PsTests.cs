@@ -50,7 +50,7 @@ namespace Mars.Camera.Tests
         public void SettingsFormShowsTheCameraAndSendsOnlyTheUsersChanges()
         {
             var camera = new FakeCamera( "1600x1200" );
-            using ( var form = new CameraSettingsFormId() )
+            using ( var form = new CameraSettingsForm() )
             {
                 form.SetCamera( camera );
                 var zoom = Find<TrackBar>( form, "tbZoom" );
@@ -81,7 +81,7 @@ namespace Mars.Camera.Tests
         public void SuperfineOnlyWhereTheResolutionAllowsIt()
         {
             var small = new FakeCamera( "1024x768" );
-            using ( var form = new CameraSettingsFormId() )
+            using ( var form = new CameraSettingsForm() )
             {
                 form.SetCamera( small );
                 var quality = Find<ComboBox>( form, "cbImageQuality" );
@@ -97,7 +97,7 @@ namespace Mars.Camera.Tests
         public void LoweringTheResolutionInTheFormTakesSuperfineAway()
         {
             using ( var camera = new PsCamera( new CameraInfo( PsSdk.RemoteCamera.Name ) ) )
-            using ( var form = new CameraSettingsFormId() )
+            using ( var form = new CameraSettingsForm() )
             {
                 form.SetCamera( camera );
                 var quality = Find<ComboBox>( form, "cbImageQuality" );
@@ -136,7 +136,7 @@ namespace Mars.Camera.Tests
                 presenter.UpdateAeAf();
                 Assert.True( presenter.IsUpdateAeAfEnabled );
                 presenter.ToggleCameraSettings();
-                Assert.Single( System.Windows.Forms.Application.OpenForms.OfType<CameraSettingsFormId>() );
+                Assert.Single( System.Windows.Forms.Application.OpenForms.OfType<CameraSettingsForm>() );
                 form.Close();
             }
         }

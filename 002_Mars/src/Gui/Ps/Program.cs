@@ -31,8 +31,7 @@ namespace Gui.Ps
 
             // The whole program runs from Bootstrapper.Run; the container is built once and never
             // rebuilt.
-            var boot = container.Resolve<Bootstrapper>();
-            boot.Run();
+            container.Resolve<Bootstrapper>().Run();
         }
 
 

@@ -5,7 +5,6 @@ using Mars.quariVia.Ps;
 using Mars.quariVia.Ps.Camera;
 using Autofac;
 using Mars.quariVia.Core.Processing;
-using Message=System.Windows.Forms.Message;
 
 namespace Gui.Ps
 {
@@ -44,7 +43,7 @@ namespace Gui.Ps
 
         static Type GetCameraSettingsFormType()
         {
-            return typeof(CameraSettingsFormId);
+            return typeof(CameraSettingsForm);
         }
     }
 }

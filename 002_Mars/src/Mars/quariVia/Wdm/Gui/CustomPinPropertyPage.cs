@@ -40,8 +40,7 @@ namespace Mars.quariVia.Wdm.Gui
 
         public static void Show(IntPtr parentWindow, VideoCaptureDevice device)
         {
-            CustomPinPropertyPage pinPropertyPage = new CustomPinPropertyPage();
-            pinPropertyPage.ShowInternal(parentWindow, device);
+            new CustomPinPropertyPage().ShowInternal(parentWindow, device);
         }
     }
 }

@@ -6,14 +6,14 @@ using System.Collections.Generic;
 
 namespace Gui.Ps
 {
-    public partial class CameraSettingsFormId : Form, ICameraSettingsForm
+    public partial class CameraSettingsForm : Form, ICameraSettingsForm
     {
-        public CameraSettingsFormId()
+        public CameraSettingsForm()
         {
             InitializeComponent();
         }
 
-        public CameraSettingsFormId(Form owner) : this()
+        public CameraSettingsForm(Form owner) : this()
         {
             Owner = owner;
         }
@@ -76,8 +76,8 @@ namespace Gui.Ps
 
             // Integer division: MaxZoom 12 gives LargeChange 2 and TickFrequency 2. MaxZoom 4
             // gives 4/5 = 0, which is raised to 1, and the tick frequency is also 1.
-            var l = this.camera.ParametersData.MaxZoom/5;
-            this.tbZoom.LargeChange = l > 0 ? l : 1;
+            var largeChange = this.camera.ParametersData.MaxZoom/5;
+            this.tbZoom.LargeChange = largeChange > 0 ? largeChange : 1;
             this.tbZoom.TickFrequency = tbZoom.Maximum < 10 ? 1 : tbZoom.Maximum/5;
 
             // Replaces the designer items, so each list holds only what the camera reports.
@@ -120,10 +120,10 @@ namespace Gui.Ps
                 return;
             }
 
-            var select = cbImageQuality.SelectedItem.ToString();
+            var selectedQuality = cbImageQuality.SelectedItem.ToString();
             cbImageQuality.Items.Clear();
             cbImageQuality.Items.AddRange(camera.ParametersData.ImageQualityList.Parameters.ToArray());
-            cbImageQuality.SelectedItem = select;
+            cbImageQuality.SelectedItem = selectedQuality;
         }
 
         void LoadProperty()
@@ -200,7 +200,7 @@ namespace Gui.Ps
         /// Zoom is sent only on mouse or key release. Scroll only refreshes the label, so dragging
         /// does not send a value per step.
         /// </summary>
-        void LoadZoom()
+        void SendZoom()
         {
             if (isAcceptUserInput)
             {
@@ -211,12 +211,12 @@ namespace Gui.Ps
 
         void tbZoom_MouseUp(object sender, MouseEventArgs e)
         {
-            LoadZoom();
+            SendZoom();
         }
 
         void tbZoom_KeyUp(object sender, KeyEventArgs e)
         {
-            LoadZoom();
+            SendZoom();
         }
 
         void tbZoom_Scroll(object sender, EventArgs e)

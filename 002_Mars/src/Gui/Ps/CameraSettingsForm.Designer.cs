@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Mars.quariVia.Ps;
 
 namespace Gui.Ps {
-    partial class CameraSettingsFormId {
+    partial class CameraSettingsForm {
         /// <summary>
         /// Required designer variable.
         /// </summary>
@@ -29,7 +29,7 @@ namespace Gui.Ps {
         /// </summary>
         void InitializeComponent()
         {
-            var resources = new System.ComponentModel.ComponentResourceManager(typeof(CameraSettingsFormId));
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(CameraSettingsForm));
             this.label1 = new System.Windows.Forms.Label();
             this.tbZoom = new System.Windows.Forms.TrackBar();
             this.label3 = new System.Windows.Forms.Label();
@@ -175,7 +175,7 @@ namespace Gui.Ps {
             this.cbRedEyeCorr.Name = "cbRedEyeCorr";
             this.cbRedEyeCorr.SelectedIndexChanged += new System.EventHandler(this.cbRedEyeCorr_SelectedIndexChanged);
             // 
-            // CameraSettingsFormId
+            // CameraSettingsForm
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -183,7 +183,7 @@ namespace Gui.Ps {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "CameraSettingsFormId";
+            this.Name = "CameraSettingsForm";
             this.ShowInTaskbar = false;
             ((System.ComponentModel.ISupportInitialize)(this.tbZoom)).EndInit();
             this.tableLayoutPanel1.ResumeLayout(false);
