@@ -24,8 +24,7 @@ namespace Mars.Printing
 
         private void PrintPage(object sender, PrintPageEventArgs e)
         {
-            var print = new PrintStrategy();
-            print.Draw(e, image);
+            new PrintStrategy().Draw(e, image);
         }
 
         public static void PrintFile(string imageFilePath)

@@ -7,34 +7,34 @@ namespace Mars.Printing
 {
     class PrintStrategy
     {
-        public void Draw(PrintPageEventArgs options, Image image)
+        public void Draw(PrintPageEventArgs page, Image image)
         {
             var photoSize = new Size(50, 50);
             var idSize = new Size(35, 45);
             var microSize = new Size(25, 33);
             var targetRect = new Rectangle(Point.Empty, photoSize);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(photoSize.Width, 0);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(photoSize.Width, 0);
             targetRect.Size = microSize;
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(microSize.Width, 0);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
 
             targetRect.Location = new Point(0, photoSize.Height);
             targetRect.Size = idSize;
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(idSize.Width, 0);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(idSize.Width, 0);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(idSize.Width, 0);
-            DrawImage(options, image, targetRect);
+            DrawImage(page, image, targetRect);
             targetRect.Offset(idSize.Width, 0);
         }
 
-        private void DrawImage(PrintPageEventArgs options, Image image, Rectangle targetRect)
+        private void DrawImage(PrintPageEventArgs page, Image image, Rectangle targetRect)
         {
             var original = new RectangleF(PointF.Empty, image.Size);
             var source = original;
@@ -47,9 +47,9 @@ namespace Mars.Printing
             using (var cutOut = new Bitmap((int)source.Width, (int)source.Height))
             {
                 using (var graphics = Graphics.FromImage(cutOut)) { graphics.DrawImage(image, -source.X, -source.Y, image.Width, image.Height); }
-                options.Graphics.DrawImage(cutOut, pixelTargetRect);
+                page.Graphics.DrawImage(cutOut, pixelTargetRect);
             }
-            options.Graphics.DrawRectangle(Pens.LightGray, Rectangle.Truncate(pixelTargetRect));
+            page.Graphics.DrawRectangle(Pens.LightGray, Rectangle.Truncate(pixelTargetRect));
         }
     }
 }
