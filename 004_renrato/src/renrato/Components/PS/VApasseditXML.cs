@@ -20,14 +20,14 @@ namespace renrato.Components.PS
 		{
 			string ifset="";
 			DataSet ds1=new DataSet();
-			object nObj=null;
+			object totalRows=null;
 			System.Data.SqlClient.SqlCommand Command1= SqlHelper.GetCommand1(DBStr);
 			try
 			{
 				Command1.Parameters.AddWithValue("@passetno",passetno);
 				Command1.CommandText="select count(*) as counts from apsprodassessitype where passetno=@passetno and oseqno='' and vendno='TOTAL'";
-				nObj=Command1.ExecuteScalar();
-				if(Convert.ToInt16(nObj)>0)
+				totalRows=Command1.ExecuteScalar();
+				if(Convert.ToInt16(totalRows)>0)
 				{
 					ifset="Y";
 				}
@@ -42,11 +42,11 @@ namespace renrato.Components.PS
 				DataSet ds2=new DataSet();			
 				Command1.CommandText="select a.*,b.vendname from apsprodassessi a left outer join aacvend b on a.vendno=b.vendno where passetno=@passetno order by sortno" ;			
 				myadapter.Fill(ds2);
-				string  a=ConvertXml.AddChildNodes2(ds1,ds2);
+				string  strxml=ConvertXml.AddChildNodes2(ds1,ds2);
 				if(ds1 !=null)ds1.Dispose();
 				if(ds2 !=null)ds2.Dispose();
 				SqlHelper.EndCommand(Command1);
-				return a;
+				return strxml;
 			}
 			catch 
 			{

@@ -17,7 +17,7 @@ namespace renrato.Components.PS
 
     public static string delhead(string unitno,string style,string DBStr)
     {
-      object ldomark=null;
+      object found=null;
       string strsql="";
       SqlCommand Command1= SqlHelper.GetCommand1(DBStr);
       try
@@ -35,8 +35,8 @@ namespace renrato.Components.PS
           strsql="select top 1 * from "+ds.Tables[0].Rows[i]["tblname"].ToString()+" where "+ds.Tables[0].Rows[i]["unitname"].ToString()+"=@unitno";
           Command1.CommandText= strsql;
           Command1.CommandType = CommandType.Text;
-          ldomark = Command1.ExecuteScalar();
-          if(ldomark != null)
+          found = Command1.ExecuteScalar();
+          if(found != null)
           {
             SqlHelper.EndCommand(Command1);
             return "100";

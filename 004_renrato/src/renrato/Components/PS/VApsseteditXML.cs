@@ -65,12 +65,12 @@ namespace renrato.Components.PS
 				lCmd.CommandText = "select a.*,b.vendname from apsvendpsseti a left outer join aacvend b on a.vendno=b.vendno where pssetno=@pssetno order by sortno";
 				lAdap.Fill(lDsItem);
 
-				string back1 = cmm.ConvertXml.AddChildNodes2(lDs, lDsItem);
+				string strxml = cmm.ConvertXml.AddChildNodes2(lDs, lDsItem);
 
 				lDs.Dispose();
 				lDsItem.Dispose();
 				hl.DataAccessLayer.SqlHelper.EndCommand(lCmd);
-				return back1;
+				return strxml;
 			}
 			catch
 			{

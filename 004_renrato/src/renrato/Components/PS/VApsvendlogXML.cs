@@ -18,10 +18,10 @@ namespace renrato.Components.PS {
             {
                 ds1 = com.midarex.elvavan.DataAccessLayer.SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select a.*,b.lname,c.vendname as deptname from apsvendlogh a left outer join asyuser b on a.doby=b.userno left outer join aacvend c on a.vendno=c.vendno where convert(int,a.monthno)=" + int.Parse(monthno) + " and convert(int,a.yearno)=" + int.Parse(yearno) + " and a.vendno=@vendno", new System.Data.SqlClient.SqlParameter("@vendno", vendno ?? ""));
                 ds2 = com.midarex.elvavan.DataAccessLayer.SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select * from apsvendlogi where convert(int,monthno)=" + int.Parse(monthno) + " and convert(int,yearno)=" + int.Parse(yearno) + " and vendno=@vendno order by sortno", new System.Data.SqlClient.SqlParameter("@vendno", vendno ?? ""));
-                string b1 = renrato.Components.common.ConvertXml.AddChildNodes2(ds1, ds2);
+                string strxml = renrato.Components.common.ConvertXml.AddChildNodes2(ds1, ds2);
                 if (ds1 != null) ds1.Dispose();
                 if (ds2 != null) ds2.Dispose();
-                return b1;
+                return strxml;
             }
             catch //数据库操作错误
             {
@@ -53,8 +53,7 @@ namespace renrato.Components.PS {
                     monthno = "0";
                 if (yearno.Trim().Length == 0)
                     yearno = "";
-                string dodt = xmlRoot.GetAttribute("dodt");
-                dodt = renrato.Components.common.TypeCheck.SubString(xmlRoot.GetAttribute("dodt"), 0, 10);
+                string dodt = renrato.Components.common.TypeCheck.SubString(xmlRoot.GetAttribute("dodt"), 0, 10);
                 switch (xmlRoot.GetAttribute("editmode")) {
                     case "1":
                         sql = "insert apsvendlogh(vendno,yearno,monthno,dodt,doby,totaldays,remark,createby,lasteditby,persum) values(@vendno,@yearno,@monthno,@dodt,@doby,@totaldays,@remark,@createby,@lasteditby,@persum)";

@@ -83,12 +83,12 @@ namespace renrato.alroto.PS
 
                 DataSet ds1 = com.midarex.elvavan.DataAccessLayer.SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select a.*,b.jzdesc from apspartnerh a left outer join abajizhong b on a.jzno=b.jzno where a.partner=@partner", new SqlParameter("@partner", partner ?? ""));
                 DataSet ds2 = com.midarex.elvavan.DataAccessLayer.SqlHelper.ExecuteDataset(DBStr, CommandType.Text, "select a.*,b.lastname from apspartneri a inner join apepersdocu b on a.pers_no=b.pers_no where a.partner=@partner", new SqlParameter("@partner", partner ?? ""));
-                string b1 = renrato.Components.common.ConvertXml.AddChildNodes2(ds1, ds2);
+                string strxml = renrato.Components.common.ConvertXml.AddChildNodes2(ds1, ds2);
                 if (ds1 != null) ds1.Dispose();
                 if (ds2 != null) ds2.Dispose();
 
                 Response.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-                Response.Write(b1);
+                Response.Write(strxml);
             }
 		}
 

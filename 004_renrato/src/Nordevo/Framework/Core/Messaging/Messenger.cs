@@ -52,11 +52,11 @@ namespace Nordevo.Framework.Core.Messaging
         {
             if (callback == null) return false;
 
-            var argTmp = callback.Method.GetParameters();
+            var parameters = callback.Method.GetParameters();
 
-            if (args == null) return argTmp == null || argTmp.Length == 0;
+            if (args == null) return parameters == null || parameters.Length == 0;
 
-            if (argTmp.Length == args.Length)
+            if (parameters.Length == args.Length)
             {
                 return true;
             }
@@ -219,12 +219,11 @@ namespace Nordevo.Framework.Core.Messaging
                     _delegateType = action.GetType();
 
                     object target = action.Target;
-                    System.Reflection.MethodInfo method = action.Method;
 
                     if (target == null) _targetRef = null;
                     else _targetRef = new WeakReference(target);
 
-                    _method = method;
+                    _method = action.Method;
                 }
             }
 

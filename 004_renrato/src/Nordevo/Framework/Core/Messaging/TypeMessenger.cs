@@ -8,16 +8,16 @@ namespace Nordevo.Framework.Core.Messaging
     /// </summary>
     public class TypeMessenger : Messenger<Type>
     {
-        public void NotifyAll(Object obj)
+        public void NotifyAll(Object message)
         {
             // The message itself is passed as the single argument, so only one-parameter handlers
             // are called.
-            if (obj != null) base.NotifyAll(obj.GetType(), obj);
+            if (message != null) base.NotifyAll(message.GetType(), message);
         }
 
-        public void NotifyAllAsyn(Object obj)
+        public void NotifyAllAsyn(Object message)
         {
-            if (obj != null) base.NotifyAllAsyn(obj.GetType(), obj);
+            if (message != null) base.NotifyAllAsyn(message.GetType(), message);
         }
 
         public void Subscribe<T>(Delegate callback)
