@@ -149,10 +149,14 @@ namespace AForge.Video.DirectShow
             PlayingFinished?.Invoke( this, ReasonToFinishPlaying.StoppedByUser );
         }
 
+        /// <summary>libgdiplus's text drawing is not safe on several threads at once: the cameras draw one at a time.</summary>
+        private static readonly object drawing = new object();
+
         /// <summary>Colour bars, a ball going round and the time, scaled to the frame size.</summary>
         private Bitmap Draw( Size size, double seconds )
         {
             var frame = new Bitmap( size.Width, size.Height );
+            lock ( drawing )
             using ( Graphics g = Graphics.FromImage( frame ) )
             {
                 Color[] bars = { Color.White, Color.Yellow, Color.Cyan, Color.Lime, Color.Magenta, Color.Red, Color.Blue };
