@@ -123,13 +123,12 @@ namespace Mars.quariVia.Core
 
         public void ApplyRotationSettings() { rotation.Rotation = (Rotation)Settings.Default.Rotation; }
 
-        public void RotateLeft() { Turn( RotationDirection.Left ); }
-        public void RotateRight() { Turn( RotationDirection.Right ); }
-        public void RotationReset() { Turn( RotationDirection.None, reset: true ); }
+        public void RotateLeft() { rotation.Turn( RotationDirection.Left ); SaveRotation(); }
+        public void RotateRight() { rotation.Turn( RotationDirection.Right ); SaveRotation(); }
+        public void RotationReset() { rotation.Rotation = Rotation.None; SaveRotation(); }
 
-        private void Turn( RotationDirection direction, bool reset = false )
+        private void SaveRotation()
         {
-            if ( reset ) { rotation.Rotation = Rotation.None; } else { rotation.Turn( direction ); }
             Settings.Default.Rotation = (int)rotation.Rotation;
             Settings.Default.Save();
         }

@@ -19,10 +19,10 @@ namespace Mars.Common.Tools
         public static void AddBinding<TControl, TSource, TValue>( this TControl control, Expression<Func<TControl, TValue>> controlProperty,
             TSource source, Expression<Func<TSource, TValue>> sourceProperty ) where TControl : Control
         {
-            Binding binding = control.DataBindings.Add( Name( controlProperty ), source, Name( sourceProperty ), false, DataSourceUpdateMode.Never );
+            string name = Name( sourceProperty );
+            Binding binding = control.DataBindings.Add( Name( controlProperty ), source, name, false, DataSourceUpdateMode.Never );
             // Mono's bindings do not follow INotifyPropertyChanged, so the change is read here.
             var notifying = source as System.ComponentModel.INotifyPropertyChanged;
-            string name = Name( sourceProperty );
             if ( notifying != null ) { notifying.PropertyChanged += ( s, e ) => { if ( e.PropertyName == name ) { binding.ReadValue(); } }; }
         }
 

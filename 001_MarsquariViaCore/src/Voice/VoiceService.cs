@@ -76,7 +76,7 @@ namespace Mars.quariVia.Voice
             VoiceSettings settings = VoiceSettings.Default;
             if ( !started || !settings.InformantEnabled ) { return; }
             secondsLeft = settings.CountdownSeconds;
-            countDown.Text = settings.Prompt + ( secondsLeft > 0 ? "  " + secondsLeft : "" );
+            ShowCountDown();
             countDown.Visible = true;
             countDown.BringToFront();
             if ( secondsLeft > 0 ) { timer.Start(); }
@@ -86,6 +86,12 @@ namespace Mars.quariVia.Voice
         {
             secondsLeft--;
             if ( secondsLeft <= 0 ) { timer.Stop(); }
+            ShowCountDown();
+        }
+
+        /// <summary>The prompt, and the seconds left while there are any.</summary>
+        private void ShowCountDown()
+        {
             countDown.Text = VoiceSettings.Default.Prompt + ( secondsLeft > 0 ? "  " + secondsLeft : "" );
         }
 

@@ -30,7 +30,7 @@ namespace renrato.Components.common
 		protected string FlowHtml()
 		{
 			string state = Approved ? Tag("approved") : PendingStep.Length > 0 ? Tag("pending") + ": " + PendingStep : "";
-			return "<p>" + System.Web.HttpUtility.HtmlEncode(state) + "</p><h2>" + System.Web.HttpUtility.HtmlEncode(Tag("history")) + "</h2>" + ListHtml(History, null, null);
+			return "<p>" + Text(state) + "</p><h2>" + Text(Tag("history")) + "</h2>" + ListHtml(History, null, null);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace renrato.Components.common
 			return SqlHelper.ExecuteDataset(DBStr, CommandType.Text, sql, parameters).Tables[0];
 		}
 
-		private static string Text(object value)
+		protected static string Text(object value)
 		{
 			return HttpUtility.HtmlEncode(value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value));
 		}
